@@ -1,0 +1,19 @@
+public enum GameMode {
+    eFreedrive
+}
+
+public enum InputMode {
+    eTilt
+}
+
+public enum PTSQuality {
+    eLow
+}
+
+// eNone means not chosen yet; it is not one of the gearbox toggles' indexes.
+public enum GearboxType {
+    eNone = -1
+}
+
+public enum MenuMode {
+}

@@ -1,0 +1,69 @@
+// Stand-in for the IronSource rewarded-video SDK: there is no ad network here. A video is
+// available when the host (a test) says so with SetRewardedVideo; showing it completes at once and
+// rewards the amount the host set.
+using System;
+
+public class IronSource {
+    public static IronSource Agent { get; internal set; } = new IronSource();
+
+    bool _available;
+    int _rewardAmount;
+
+    public void setUserId(string userId) { }
+
+    public void onApplicationPause(bool paused) { }
+
+    public bool isRewardedVideoAvailable() {
+        return _available;
+    }
+
+    public void showRewardedVideo() {
+        if (_available) IronSourceEvents.Rewarded(new IronSourcePlacement(_rewardAmount));
+        else IronSourceEvents.ShowFailed(new IronSourceError());
+    }
+
+    /// <summary>The host's part: whether the ad network has a video, and what watching it earns.</summary>
+    public void SetRewardedVideo(bool available, int rewardAmount) {
+        _available = available;
+        _rewardAmount = rewardAmount;
+        IronSourceEvents.AvailabilityChanged(available);
+    }
+}
+
+public class IronSourcePlacement {
+    readonly int _rewardAmount;
+
+    public IronSourcePlacement(int rewardAmount) {
+        _rewardAmount = rewardAmount;
+    }
+
+    public int getRewardAmount() {
+        return _rewardAmount;
+    }
+}
+
+public class IronSourceError { }
+
+public static class IronSourceEvents {
+    public static event Action<bool> onRewardedVideoAvailabilityChangedEvent;
+    public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
+    public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
+
+    internal static void AvailabilityChanged(bool available) {
+        if (onRewardedVideoAvailabilityChangedEvent != null) onRewardedVideoAvailabilityChangedEvent(available);
+    }
+
+    internal static void Rewarded(IronSourcePlacement placement) {
+        if (onRewardedVideoAdRewardedEvent != null) onRewardedVideoAdRewardedEvent(placement);
+    }
+
+    internal static void ShowFailed(IronSourceError error) {
+        if (onRewardedVideoAdShowFailedEvent != null) onRewardedVideoAdShowFailedEvent(error);
+    }
+
+    internal static void Reset() {
+        onRewardedVideoAvailabilityChangedEvent = null;
+        onRewardedVideoAdRewardedEvent = null;
+        onRewardedVideoAdShowFailedEvent = null;
+    }
+}

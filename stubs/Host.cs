@@ -1,0 +1,289 @@
+// Host API of the engine stand-in; not part of the engine's own API. It plays the engine's part
+// for the start (example/) and the tests: it steps frames, builds and loads scenes from the
+// builders registered per scene name, presses keys, sets the persistent data path, the screen and
+// the device, answers sign-in, and resets everything between tests.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public static class Host {
+    static readonly List<GameObject> _objects = new List<GameObject>();
+    static readonly Dictionary<string, Action> _builders = new Dictionary<string, Action>();
+    static readonly List<Object> _destroyQueue = new List<Object>();
+    static readonly List<KeyValuePair<float, Action>> _timers = new List<KeyValuePair<float, Action>>();
+    static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
+    static HashSet<KeyCode> _keysNext = new HashSet<KeyCode>();
+    static int _building;
+    static string _pendingScene;
+    static AsyncOperation _loading;
+
+    /// <summary>Seconds of game time per frame.</summary>
+    public static float FrameTime = 1f / 30f;
+    /// <summary>How far an asynchronous scene load advances each frame.</summary>
+    public static float LoadStep = 0.25f;
+    /// <summary>The account the sign-in stand-in answers with; null: no account, sign-in fails.</summary>
+    public static string SignedInUser;
+    /// <summary>Seconds the sign-in stand-in takes to answer.</summary>
+    public static float SignInSeconds = 1f;
+    /// <summary>Labels print their text when it changes, so the start shows the screen's words.</summary>
+    public static bool EchoLabels;
+
+    public static string Scene { get; private set; }
+    public static readonly List<string> LoadedScenes = new List<string>();
+    public static bool QuitRequested { get; internal set; }
+    internal static HashSet<KeyCode> KeysDown { get; private set; } = new HashSet<KeyCode>();
+
+    public static void RegisterScene(string name, Action builder) {
+        _builders[name] = builder;
+    }
+
+    /// <summary>Loads a scene at once (the engine's first scene).</summary>
+    public static void LoadScene(string name) {
+        SwitchScene(name);
+    }
+
+    public static void SetPersistentDataPath(string path) {
+        Directory.CreateDirectory(path);
+        Application.persistentDataPath = path;
+        PlayerPrefs.Forget();
+    }
+
+    public static void SetScreen(int width, int height) {
+        Screen.width = width;
+        Screen.height = height;
+    }
+
+    public static void SetDevice(string uniqueIdentifier, int memorySize) {
+        SystemInfo.deviceUniqueIdentifier = uniqueIdentifier;
+        SystemInfo.systemMemorySize = memorySize;
+    }
+
+    /// <summary>The key is down during the next frame.</summary>
+    public static void PressKey(KeyCode key) {
+        _keysNext.Add(key);
+    }
+
+    public static void Step(int frames = 1) {
+        for (int i = 0; i < frames; i++) Frame();
+    }
+
+    public static void Run(float seconds) {
+        Step((int)Math.Ceiling(seconds / FrameTime));
+    }
+
+    /// <summary>Calls back on the frame loop once the game clock has advanced by the given seconds.</summary>
+    internal static void After(float seconds, Action action) {
+        _timers.Add(new KeyValuePair<float, Action>(Time.time + seconds, action));
+    }
+
+    /// <summary>Starts over: no objects, scenes, timers or keys; the clock, screen and device back to their defaults.</summary>
+    public static void Reset() {
+        foreach (GameObject go in _objects.ToArray()) {
+            if ((object)go.transform.parent == null) DestroyNow(go);
+        }
+        _objects.Clear();
+        _builders.Clear();
+        _destroyQueue.Clear();
+        _timers.Clear();
+        _keysNext.Clear();
+        KeysDown.Clear();
+        _pendingScene = null;
+        _loading = null;
+        _building = 0;
+        Scene = null;
+        LoadedScenes.Clear();
+        QuitRequested = false;
+        SignedInUser = null;
+        SignInSeconds = 1f;
+        EchoLabels = false;
+        Time.time = 0;
+        Time.deltaTime = 0;
+        Screen.Reset();
+        SystemInfo.Reset();
+        PlayerPrefs.Forget();
+        UnityEngine.Random.InitState(0);
+        Social.localUser = null;
+        AndroidJavaObject.Calls.Clear();
+        UnityEngine.Purchasing.UnityPurchasing.Reset();
+        IronSource.Agent = new IronSource();
+        IronSourceEvents.Reset();
+    }
+
+    static void Frame() {
+        Time.deltaTime = FrameTime;
+        Time.time += FrameTime;
+        KeysDown = _keysNext;
+        _keysNext = new HashSet<KeyCode>();
+
+        List<MonoBehaviour> live = Behaviours();
+        foreach (MonoBehaviour mb in live) {
+            if (!mb._started && Runs(mb)) {
+                mb._started = true;
+                Send(mb, "Start");
+            }
+        }
+        foreach (MonoBehaviour mb in live) if (mb._started && Runs(mb)) Send(mb, "Update");
+        RunTimers();
+        foreach (MonoBehaviour mb in live) if (mb._started && Runs(mb)) Send(mb, "LateUpdate");
+        EndOfFrame();
+    }
+
+    static void EndOfFrame() {
+        foreach (Object o in _destroyQueue.ToArray()) DestroyNow(o);
+        _destroyQueue.Clear();
+
+        if (_loading != null) {
+            _loading.progress = Math.Min(1f, _loading.progress + LoadStep);
+            if (_loading.progress >= 1f) {
+                AsyncOperation done = _loading;
+                _loading = null;
+                done.isDone = true;
+                SwitchScene(done._scene);
+            }
+        }
+        if (_pendingScene != null) {
+            string name = _pendingScene;
+            _pendingScene = null;
+            SwitchScene(name);
+        }
+    }
+
+    static void RunTimers() {
+        foreach (KeyValuePair<float, Action> t in _timers.ToArray()) {
+            if (t.Key <= Time.time + 0.0001f) {
+                _timers.Remove(t);
+                t.Value();
+            }
+        }
+    }
+
+    static bool Runs(MonoBehaviour mb) {
+        return mb && mb.enabled && mb.gameObject.activeInHierarchy;
+    }
+
+    static List<MonoBehaviour> Behaviours() {
+        List<MonoBehaviour> list = new List<MonoBehaviour>();
+        foreach (GameObject go in _objects) {
+            if (!go.activeInHierarchy) continue;
+            foreach (Component c in go._components) {
+                if (c is MonoBehaviour mb) list.Add(mb);
+            }
+        }
+        return list;
+    }
+
+    internal static void LoadSceneAtEndOfFrame(string name) {
+        _pendingScene = name;
+    }
+
+    internal static AsyncOperation LoadSceneInFrames(string name) {
+        _loading = new AsyncOperation();
+        _loading._scene = name;
+        return _loading;
+    }
+
+    static void SwitchScene(string name) {
+        foreach (GameObject go in _objects.ToArray()) {
+            if ((object)go.transform.parent == null) DestroyNow(go);
+        }
+        Scene = name;
+        int first = _objects.Count;
+        Action builder;
+        if (name != null && _builders.TryGetValue(name, out builder)) {
+            // The scene's objects are all in place, their fields set, before any of them wakes.
+            _building++;
+            try { builder(); }
+            finally { _building--; }
+        }
+        foreach (GameObject go in _objects.GetRange(first, _objects.Count - first)) {
+            if (!go || !go.activeInHierarchy) continue;
+            foreach (Component c in go._components.ToArray()) Wake(c);
+        }
+        LoadedScenes.Add(name);
+        Debug.Log("[Host] scene loaded: " + name);
+    }
+
+    internal static void Register(GameObject go) {
+        _objects.Add(go);
+    }
+
+    internal static void Wake(Component c) {
+        if (_building > 0 || !(c is MonoBehaviour mb) || mb._awoken || !mb) return;
+        mb._awoken = true;
+        Send(mb, "Awake");
+        if (mb && mb.enabled && mb.gameObject.activeInHierarchy) Send(mb, "OnEnable");
+    }
+
+    internal static void ActivationChanged(GameObject go, bool active) {
+        foreach (Component c in go._components.ToArray()) {
+            if (active) {
+                if (c is MonoBehaviour mb && mb._awoken) {
+                    if (mb.enabled) Send(mb, "OnEnable");
+                }
+                else Wake(c);
+            }
+            else if (c is MonoBehaviour mb && mb._awoken && mb.enabled) Send(mb, "OnDisable");
+        }
+        foreach (Transform child in go.transform._children.ToArray()) {
+            if (child.gameObject.activeSelf) ActivationChanged(child.gameObject, active);
+        }
+    }
+
+    internal static void DestroyAtEndOfFrame(Object obj) {
+        if (obj && !_destroyQueue.Contains(obj)) _destroyQueue.Add(obj);
+    }
+
+    internal static void DestroyNow(Object obj) {
+        if (!obj) return;
+        if (obj is GameObject go) {
+            foreach (Transform child in go.transform._children.ToArray()) DestroyNow(child.gameObject);
+            foreach (Component c in go._components.ToArray()) {
+                if (!(c is Transform)) DestroyNow(c);
+            }
+            go.transform.SetParent(null);
+            go.transform._destroyed = true;
+            go._destroyed = true;
+            _objects.Remove(go);
+        }
+        else if (obj is Component c) {
+            if (c is Transform) return;
+            if (c is MonoBehaviour mb && mb._awoken) {
+                if (mb.enabled && mb.gameObject.activeInHierarchy) Send(mb, "OnDisable");
+                Send(mb, "OnDestroy");
+            }
+            c._destroyed = true;
+            c.gameObject._components.Remove(c);
+        }
+        else obj._destroyed = true;
+    }
+
+    /// <summary>Calls a script message by name, public or not, as the engine does.</summary>
+    internal static void Send(Component target, string message, params object[] args) {
+        Type type = target.GetType();
+        string key = type.FullName + "." + message + "/" + args.Length;
+        MethodInfo method;
+        if (!_methods.TryGetValue(key, out method)) {
+            for (Type t = type; method == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                    if (m.Name == message && m.GetParameters().Length == args.Length) {
+                        method = m;
+                        break;
+                    }
+                }
+            }
+            _methods[key] = method;
+        }
+        if (method == null) return;
+        try {
+            method.Invoke(target, args);
+        }
+        catch (TargetInvocationException e) {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine's scene components and assets used by the scripts (Light, Texture,
+// attributes): they hold their values; nothing is drawn.
+using System;
+
+namespace UnityEngine {
+    public class Light : Behaviour {
+        public float intensity { get; set; } = 1f;
+    }
+
+    public class Texture : Object {
+        public float mipMapBias { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CreateAssetMenuAttribute : Attribute { }
+}

@@ -1,0 +1,84 @@
+// Stand-in for the Unity engine's GameObject and Transform: object trees with components and
+// active state. A new object belongs to the loaded scene and is destroyed with it.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+    public sealed class GameObject : Object {
+        internal readonly List<Component> _components = new List<Component>();
+        readonly Transform _transform;
+        bool _activeSelf = true;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) {
+            this.name = name;
+            _transform = new Transform();
+            _transform._gameObject = this;
+            _components.Add(_transform);
+            Host.Register(this);
+        }
+
+        public Transform transform {
+            get { return _transform; }
+        }
+
+        public bool activeSelf {
+            get { return _activeSelf; }
+        }
+
+        public bool activeInHierarchy {
+            get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
+        }
+
+        public void SetActive(bool value) {
+            if (_activeSelf == value) return;
+            bool was = activeInHierarchy;
+            _activeSelf = value;
+            if (was != activeInHierarchy) Host.ActivationChanged(this, !was);
+        }
+
+        public T AddComponent<T>() where T : Component {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type type) {
+            Component c = (Component)Activator.CreateInstance(type, true);
+            c._gameObject = this;
+            _components.Add(c);
+            if (activeInHierarchy) Host.Wake(c);
+            return c;
+        }
+
+        public T GetComponent<T>() {
+            foreach (Component c in _components) {
+                if (c is T t && c) return t;
+            }
+            return default(T);
+        }
+    }
+
+    public class Transform : Component {
+        internal readonly List<Transform> _children = new List<Transform>();
+        Transform _parent;
+
+        public Transform parent {
+            get { return _parent; }
+            set { SetParent(value); }
+        }
+
+        public int childCount {
+            get { return _children.Count; }
+        }
+
+        public Transform GetChild(int index) {
+            return _children[index];
+        }
+
+        public void SetParent(Transform newParent) {
+            if ((object)_parent != null) _parent._children.Remove(this);
+            _parent = newParent;
+            if ((object)newParent != null) newParent._children.Add(this);
+        }
+    }
+}

@@ -1,0 +1,89 @@
+// Stand-in for the Unity engine's object model (UnityEngine.Object, Component, Behaviour,
+// MonoBehaviour, ScriptableObject). Nothing is rendered; the script messages (Awake, OnEnable,
+// Start, Update, OnDisable, OnDestroy, ...) are called by name by the Host's frame loop.
+namespace UnityEngine {
+    public class Object {
+        internal bool _destroyed;
+        string _name;
+
+        public virtual string name {
+            get { return _name; }
+            set { _name = value; }
+        }
+
+        // A destroyed object is false and compares equal to null, as in the engine.
+        public static implicit operator bool(Object o) {
+            return !ReferenceEquals(o, null) && !o._destroyed;
+        }
+
+        public static bool operator ==(Object a, Object b) {
+            bool aLive = a, bLive = b;
+            if (!aLive || !bLive) return aLive == bLive;
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b) {
+            return !(a == b);
+        }
+
+        public override bool Equals(object other) {
+            return other is Object o ? this == o : (other == null && !this);
+        }
+
+        public override int GetHashCode() {
+            return base.GetHashCode();
+        }
+
+        public static void Destroy(Object obj) {
+            Host.DestroyAtEndOfFrame(obj);
+        }
+
+        public static void DestroyImmediate(Object obj) {
+            Host.DestroyNow(obj);
+        }
+    }
+
+    public class Component : Object {
+        internal GameObject _gameObject;
+
+        public GameObject gameObject {
+            get { return _gameObject; }
+        }
+
+        public Transform transform {
+            get { return _gameObject.transform; }
+        }
+
+        public override string name {
+            get { return _gameObject.name; }
+            set { _gameObject.name = value; }
+        }
+
+        public T GetComponent<T>() {
+            return _gameObject.GetComponent<T>();
+        }
+    }
+
+    public class Behaviour : Component {
+        bool _enabled = true;
+
+        public bool enabled {
+            get { return _enabled; }
+            set {
+                if (_enabled == value) return;
+                _enabled = value;
+                if (this is MonoBehaviour mb && mb._awoken && gameObject.activeInHierarchy) {
+                    Host.Send(mb, value ? "OnEnable" : "OnDisable");
+                }
+            }
+        }
+    }
+
+    public class MonoBehaviour : Behaviour {
+        internal bool _awoken;
+        internal bool _started;
+    }
+
+    public class ScriptableObject : Object {
+    }
+}

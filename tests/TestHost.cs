@@ -1,0 +1,55 @@
+// Test helper: a new run of the program for each test (engine stand-in and the game's statics
+// fresh, files kept), and the game's content as a scene would hold it.
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestHost {
+    /// <summary>A new run with an empty data folder; returns the folder.</summary>
+    public static string Start() {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        NewRun(dir);
+        return dir;
+    }
+
+    /// <summary>The program starts again on the same data folder.</summary>
+    public static void NewRun(string dataPath) {
+        Host.Reset();
+        Host.SetPersistentDataPath(dataPath);
+        Type[] statics = { typeof(PTSGlobals), typeof(LocalPlayer), typeof(AchievementManager), typeof(IAPManager), typeof(StaticInterop) };
+        foreach (Type t in statics) {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            }
+            if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
+        }
+    }
+
+    /// <summary>Vehicles 1 and 9, each with levels 0, 1, 2 of 11 missions (each unlocking the next) and two upgrades.</summary>
+    public static GameDataProperties GameData() {
+        GameDataProperties gdp = new GameObject("GameData").AddComponent<GameDataProperties>();
+        gdp.Vehicles = new VehicleProperties[] { Vehicle(1), Vehicle(9) };
+        return gdp;
+    }
+
+    static VehicleProperties Vehicle(int id) {
+        VehicleProperties v = new VehicleProperties { ID = id };
+        v.Upgrades = new UpgradeProperties[] { new UpgradeProperties(), new UpgradeProperties() };
+        v.Levels = new LevelProperties[3];
+        for (int i = 2; i >= 0; i--) {
+            v.Levels[i] = Level(i);
+            if (i < 2) v.Levels[i].UnlockLevel = v.Levels[i + 1];
+        }
+        return v;
+    }
+
+    public static LevelProperties Level(int id) {
+        LevelProperties level = new GameObject("Level" + id).AddComponent<LevelProperties>();
+        level.LevelData = new LevelData { LevelID = id, Missions = new MissionData[11] };
+        return level;
+    }
+}
