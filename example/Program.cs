@@ -10,11 +10,23 @@ public static class Program {
         Host.EchoLabels = true;
         Scenes.Register();
         Boot();
+
+        Host.Run(1f);
+        LocalPlayer local = LocalPlayer.Instance();
+        Debug.Log("[Host] profile '" + local.ActiveProfile.Name + "', XP " + local.XP);
+        Debug.Log("[Host] menu sheet shown: " + ShownSheet());
     }
 
     /// <summary>Steps frames from the first scene until the menu is loaded (or the game quits).</summary>
     public static void Boot() {
         Host.LoadScene("Intro");
         while (Host.Scene != "Menu" && !Host.QuitRequested && Time.time < 60f) Host.Step();
+    }
+
+    static string ShownSheet() {
+        foreach (MenuSheet sheet in Scenes.MainMenu.Sheets) {
+            if (sheet.gameObject.activeSelf) return sheet.name;
+        }
+        return "none";
     }
 }

@@ -3,6 +3,7 @@
 // builders registered per scene name, presses keys, sets the persistent data path, the screen and
 // the device, answers sign-in, and resets everything between tests.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -17,6 +18,8 @@ public static class Host {
     static readonly List<Object> _destroyQueue = new List<Object>();
     static readonly List<KeyValuePair<float, Action>> _timers = new List<KeyValuePair<float, Action>>();
     static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
+    static readonly List<Routine> _routines = new List<Routine>();
+    static int _frame;
     static HashSet<KeyCode> _keysNext = new HashSet<KeyCode>();
     static int _building;
     static string _pendingScene;
@@ -63,6 +66,17 @@ public static class Host {
         SystemInfo.systemMemorySize = memorySize;
     }
 
+    /// <summary>The player taps the object: its OnClick runs, if it is active.</summary>
+    public static void Tap(Component target) {
+        if (target && target.gameObject.activeInHierarchy) Send(target, "OnClick");
+    }
+
+    /// <summary>The object and its children become an asset, as a prefab is: in no scene, never destroyed by a load, not updated.</summary>
+    public static void MakeAsset(GameObject go) {
+        _objects.Remove(go);
+        foreach (Transform child in go.transform._children) MakeAsset(child.gameObject);
+    }
+
     /// <summary>The key is down during the next frame.</summary>
     public static void PressKey(KeyCode key) {
         _keysNext.Add(key);
@@ -90,6 +104,7 @@ public static class Host {
         _builders.Clear();
         _destroyQueue.Clear();
         _timers.Clear();
+        _routines.Clear();
         _keysNext.Clear();
         KeysDown.Clear();
         _pendingScene = null;
@@ -115,6 +130,7 @@ public static class Host {
     }
 
     static void Frame() {
+        _frame++;
         Time.deltaTime = FrameTime;
         Time.time += FrameTime;
         KeysDown = _keysNext;
@@ -129,11 +145,13 @@ public static class Host {
         }
         foreach (MonoBehaviour mb in live) if (mb._started && Runs(mb)) Send(mb, "Update");
         RunTimers();
+        RunRoutines(false);
         foreach (MonoBehaviour mb in live) if (mb._started && Runs(mb)) Send(mb, "LateUpdate");
         EndOfFrame();
     }
 
     static void EndOfFrame() {
+        RunRoutines(true);
         foreach (Object o in _destroyQueue.ToArray()) DestroyNow(o);
         _destroyQueue.Clear();
 
@@ -159,6 +177,40 @@ public static class Host {
                 _timers.Remove(t);
                 t.Value();
             }
+        }
+    }
+
+    class Routine {
+        public MonoBehaviour Owner;
+        public IEnumerator Body;
+        public int Frame;
+        public float Until;
+        public bool EndOfFrame;
+    }
+
+    internal static void StartRoutine(MonoBehaviour owner, IEnumerator body) {
+        Routine r = new Routine { Owner = owner, Body = body };
+        if (Advance(r)) _routines.Add(r);
+    }
+
+    static bool Advance(Routine r) {
+        if (!r.Body.MoveNext()) return false;
+        object wait = r.Body.Current;
+        r.Frame = _frame;
+        r.EndOfFrame = wait is WaitForEndOfFrame;
+        r.Until = wait is WaitForSeconds ws ? Time.time + ws._seconds : 0f;
+        return true;
+    }
+
+    static void RunRoutines(bool endOfFrame) {
+        foreach (Routine r in _routines.ToArray()) {
+            if (!r.Owner || !r.Owner.gameObject.activeInHierarchy) {
+                _routines.Remove(r);
+                continue;
+            }
+            if (r.EndOfFrame != endOfFrame) continue;
+            if (!endOfFrame && (r.Frame == _frame || r.Until > Time.time + 0.0001f)) continue;
+            if (!Advance(r)) _routines.Remove(r);
         }
     }
 

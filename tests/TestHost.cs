@@ -1,7 +1,10 @@
 // Test helper: a new run of the program for each test (engine stand-in and the game's statics
 // fresh, files kept), and the game's content as a scene would hold it.
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -51,5 +54,40 @@ public static class TestHost {
         LevelProperties level = new GameObject("Level" + id).AddComponent<LevelProperties>();
         level.LevelData = new LevelData { LevelID = id, Missions = new MissionData[11] };
         return level;
+    }
+}
+
+/// <summary>The menu scene as the start builds it, with its notification line watched.</summary>
+public class MenuScene {
+    public readonly MainMenuManager Menu;
+    public readonly List<string> Seen = new List<string>();
+
+    public MenuScene(string serverUrl = null, string offset = null) {
+        Scenes.Register();
+        Host.LoadScene("Menu");
+        Menu = Scenes.MainMenu;
+        Menu.API.ServerURL = serverUrl;
+        Menu.API.SerialOffset = offset;
+        Host.Run(0.5f);
+    }
+
+    public T Sheet<T>() where T : MenuSheet {
+        foreach (MenuSheet sheet in Menu.Sheets) if (sheet is T) return (T)sheet;
+        return null;
+    }
+
+    /// <summary>
+    /// Steps frames, noting every message shown, until done (a server reply may take a moment)
+    /// and every message has been shown.
+    /// </summary>
+    public void StepUntil(Func<bool> done) {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!done() || Menu.Manager.Notification.Label.text != string.Empty) {
+            Assert.True(clock.ElapsedMilliseconds < 10000, "timed out");
+            Host.Step();
+            string text = Menu.Manager.Notification.Label.text;
+            if (text != string.Empty && (Seen.Count == 0 || Seen[Seen.Count - 1] != text)) Seen.Add(text);
+            if (!done()) Thread.Sleep(1);
+        }
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's object model (UnityEngine.Object, Component, Behaviour,
-// MonoBehaviour, ScriptableObject). Nothing is rendered; the script messages (Awake, OnEnable,
+// MonoBehaviour and its coroutines, ScriptableObject). Nothing is rendered; the script messages (Awake, OnEnable,
 // Start, Update, OnDisable, OnDestroy, ...) are called by name by the Host's frame loop.
+using System.Collections;
+
 namespace UnityEngine {
     public class Object {
         internal bool _destroyed;
@@ -82,7 +84,22 @@ namespace UnityEngine {
     public class MonoBehaviour : Behaviour {
         internal bool _awoken;
         internal bool _started;
+
+        /// <summary>Runs at once up to its first yield, then on the frame loop; it stops with its object.</summary>
+        public void StartCoroutine(IEnumerator routine) {
+            Host.StartRoutine(this, routine);
+        }
     }
+
+    public sealed class WaitForSeconds {
+        internal readonly float _seconds;
+
+        public WaitForSeconds(float seconds) {
+            _seconds = seconds;
+        }
+    }
+
+    public sealed class WaitForEndOfFrame { }
 
     public class ScriptableObject : Object {
     }
