@@ -1,5 +1,8 @@
 public enum GameMode {
-    eFreedrive
+    eFreedrive,
+    eBus,
+    eTaxi,
+    eRace
 }
 
 public enum InputMode {

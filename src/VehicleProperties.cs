@@ -9,10 +9,15 @@ using System.Collections.Generic;
 public class VehicleProperties {
     public int ID;
     public int XP;
+    public int UnlockCost;  // the player's XP that unlocks the vehicle
     public int ActiveLevel;
     public int ActivePaint;
     public LevelProperties[] Levels;
     public UpgradeProperties[] Upgrades;
+
+    public LevelProperties GetActiveLevel() {
+        return Levels[ActiveLevel];
+    }
 
     internal IDictionary Data {
         get {

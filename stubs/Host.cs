@@ -66,15 +66,23 @@ public static class Host {
         SystemInfo.systemMemorySize = memorySize;
     }
 
-    /// <summary>The player taps the object: its OnClick runs, if it is active.</summary>
+    /// <summary>The player taps the object: OnClick runs on its components, if it is active and not a disabled button.</summary>
     public static void Tap(Component target) {
-        if (target && target.gameObject.activeInHierarchy) Send(target, "OnClick");
+        if (!target || !target.gameObject.activeInHierarchy) return;
+        UIButton button = target.GetComponent<UIButton>();
+        if (button != null && !button.isEnabled) return;
+        foreach (Component c in target.gameObject._components.ToArray()) Send(c, "OnClick");
     }
 
     /// <summary>The object and its children become an asset, as a prefab is: in no scene, never destroyed by a load, not updated.</summary>
     public static void MakeAsset(GameObject go) {
         _objects.Remove(go);
         foreach (Transform child in go.transform._children) MakeAsset(child.gameObject);
+    }
+
+    /// <summary>The player selects (focuses) or leaves the object: its OnSelect runs.</summary>
+    public static void Select(Component target, bool selected) {
+        Send(target, "OnSelect", selected);
     }
 
     /// <summary>The key is down during the next frame.</summary>
@@ -119,6 +127,7 @@ public static class Host {
         Time.time = 0;
         Time.deltaTime = 0;
         Screen.Reset();
+        QualitySettings.Level = 1;
         SystemInfo.Reset();
         PlayerPrefs.Forget();
         UnityEngine.Random.InitState(0);
@@ -258,6 +267,86 @@ public static class Host {
         }
         LoadedScenes.Add(name);
         Debug.Log("[Host] scene loaded: " + name);
+    }
+
+    internal static GameObject Find(Predicate<GameObject> match) {
+        return _objects.Find(match);
+    }
+
+    /// <summary>
+    /// Copies a whole object tree under the parent: each component field by field, references
+    /// into the copied tree pointed at the copies. The copies wake once all are in place.
+    /// </summary>
+    internal static GameObject Clone(GameObject source, Transform parent) {
+        Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+        GameObject copy;
+        _building++;
+        try {
+            copy = CopyTree(source, parent, map);
+            foreach (KeyValuePair<Object, Object> pair in map) {
+                if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
+            }
+        }
+        finally {
+            _building--;
+        }
+        foreach (Object o in map.Values) {
+            if (o is Component c && c.gameObject.activeInHierarchy) Wake(c);
+        }
+        return copy;
+    }
+
+    static GameObject CopyTree(GameObject source, Transform parent, Dictionary<Object, Object> map) {
+        GameObject go = new GameObject(source.name);
+        go.layer = source.layer;
+        go._activeSelf = source.activeSelf;
+        go.transform.SetParent(parent);
+        map[source] = go;
+        map[source.transform] = go.transform;
+        foreach (Component c in source._components) {
+            if (c is Transform) continue;
+            Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
+            copy._gameObject = go;
+            go._components.Add(copy);
+            map[c] = copy;
+        }
+        foreach (Transform child in source.transform._children) CopyTree(child.gameObject, go.transform, map);
+        return go;
+    }
+
+    static void CopyFields(Component from, Component to, Dictionary<Object, Object> map) {
+        if (from is Transform t) {
+            to.transform.localPosition = t.localPosition;
+            to.transform.localScale = t.localScale;
+            return;
+        }
+        for (Type type = from.GetType(); type != typeof(Component); type = type.BaseType) {
+            foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                if (type == typeof(MonoBehaviour)) continue;  // script life: the copy starts its own
+                f.SetValue(to, CopyValue(f.GetValue(from), map));
+            }
+        }
+    }
+
+    static object CopyValue(object value, Dictionary<Object, Object> map) {
+        Object mapped;
+        if (value is Object o) return map.TryGetValue(o, out mapped) ? mapped : o;
+        if (value is Delegate d) {
+            if (d.Target is Object target && map.TryGetValue(target, out mapped)) return Delegate.CreateDelegate(d.GetType(), mapped, d.Method);
+            return d;
+        }
+        if (value is EventDelegate e) return new EventDelegate((EventDelegate.Callback)CopyValue(e._callback, map));
+        if (value is Array a && !a.GetType().GetElementType().IsPrimitive) {
+            Array copy = (Array)a.Clone();
+            for (int i = 0; i < copy.Length; i++) copy.SetValue(CopyValue(a.GetValue(i), map), i);
+            return copy;
+        }
+        if (value is IList list && value.GetType().IsGenericType) {
+            IList copy = (IList)Activator.CreateInstance(value.GetType());
+            foreach (object item in list) copy.Add(CopyValue(item, map));
+            return copy;
+        }
+        return value;
     }
 
     internal static void Register(GameObject go) {

@@ -15,9 +15,8 @@ public class MenuTests {
         LocalPlayer local = LocalPlayer.Instance();
         Assert.True(PlayerPrefs.HasKey("save"));
         Assert.True(local.SaveGameLoaded);
-        Assert.True(scene.Menu.Sheets[0].gameObject.activeSelf);
-        Assert.False(scene.Menu.Sheets[1].gameObject.activeSelf);
-        Assert.Equal("Offline Driver", scene.Sheet<ChangeNameSheet>().ProfileName.value);
+        Assert.Equal(new List<bool> { true, false, false, false, false, false, false, false },
+            new List<MenuSheet>(scene.Menu.Sheets).ConvertAll(s => s.gameObject.activeSelf));
         local.XP = 500;
         local.Save(Scenes.GameData);
 

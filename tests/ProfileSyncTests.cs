@@ -18,6 +18,7 @@ public class ProfileSyncTests : IDisposable {
         TestHost.Start();
         _scene = new MenuScene(_server.Url, Offset);
         _sheet = _scene.Sheet<ChangeNameSheet>();
+        _scene.Show(_sheet);
         _local = LocalPlayer.Instance();
     }
 

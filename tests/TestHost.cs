@@ -69,6 +69,14 @@ public class MenuScene {
         Menu.API.ServerURL = serverUrl;
         Menu.API.SerialOffset = offset;
         Host.Run(0.5f);
+        StepUntil(() => true);
+        Seen.Clear();
+    }
+
+    /// <summary>The sheet fades in and takes input.</summary>
+    public void Show(MenuSheet sheet) {
+        Menu.Manager.ActivateSheet(sheet);
+        Host.Run(0.6f);
     }
 
     public T Sheet<T>() where T : MenuSheet {

@@ -34,7 +34,7 @@ public class TweenAlpha : UITweener { }
 public class EventDelegate {
     public delegate void Callback();
 
-    readonly Callback _callback;
+    internal readonly Callback _callback;
 
     public EventDelegate(Callback call) {
         _callback = call;

@@ -1,10 +1,14 @@
-// Stand-in for the Unity engine's scene components and assets used by the scripts (Light, Texture,
-// attributes): they hold their values; nothing is drawn.
+// Stand-in for the Unity engine's scene components and assets used by the scripts (Light,
+// AudioSource, Texture, attributes): they hold their values; nothing is drawn or played.
 using System;
 
 namespace UnityEngine {
     public class Light : Behaviour {
         public float intensity { get; set; } = 1f;
+    }
+
+    public class AudioSource : Behaviour {
+        public float volume { get; set; } = 1f;
     }
 
     public class Texture : Object {

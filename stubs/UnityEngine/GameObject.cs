@@ -7,7 +7,7 @@ namespace UnityEngine {
     public sealed class GameObject : Object {
         internal readonly List<Component> _components = new List<Component>();
         readonly Transform _transform;
-        bool _activeSelf = true;
+        internal bool _activeSelf = true;
 
         public GameObject() : this("New Game Object") { }
 
@@ -22,6 +22,8 @@ namespace UnityEngine {
         public Transform transform {
             get { return _transform; }
         }
+
+        public int layer { get; set; }
 
         public bool activeSelf {
             get { return _activeSelf; }
@@ -56,11 +58,36 @@ namespace UnityEngine {
             }
             return default(T);
         }
+
+        /// <summary>The first active object of the loaded scene with that name.</summary>
+        public static GameObject Find(string name) {
+            return Host.Find(go => go.name == name && go.activeInHierarchy);
+        }
     }
 
     public class Transform : Component {
         internal readonly List<Transform> _children = new List<Transform>();
         Transform _parent;
+
+        public Vector3 localPosition { get; set; }
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        /// <summary>In the world: the parents' positions and scales applied to the local position.</summary>
+        public Vector3 position {
+            get { return _parent == null ? localPosition : _parent.position + Vector3.Scale(_parent.lossyScale, localPosition); }
+            set {
+                if (_parent == null) {
+                    localPosition = value;
+                    return;
+                }
+                Vector3 d = value - _parent.position, s = _parent.lossyScale;
+                localPosition = new Vector3(d.x / s.x, d.y / s.y, d.z / s.z);
+            }
+        }
+
+        internal Vector3 lossyScale {
+            get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); }
+        }
 
         public Transform parent {
             get { return _parent; }

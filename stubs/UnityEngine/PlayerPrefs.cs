@@ -36,6 +36,10 @@ namespace UnityEngine {
             return Values.ContainsKey(key);
         }
 
+        public static void DeleteAll() {
+            Values.Clear();
+        }
+
         public static void Save() {
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's runtime services (Application, Screen, Time, Input, Debug,
-// Mathf, Random, SystemInfo): values the Host sets, a clock the Host advances, a seeded random.
+// Stand-in for the Unity engine's runtime services (Application, Screen, QualitySettings, Time,
+// Input, Debug, Mathf, Random, SystemInfo): values the Host sets, a clock the Host advances, a seeded random.
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -50,6 +50,14 @@ namespace UnityEngine {
 
         static Screen() {
             Reset();
+        }
+    }
+
+    public static class QualitySettings {
+        internal static int Level = 1;
+
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) {
+            Level = index;
         }
     }
 
