@@ -44,7 +44,7 @@ public static class Scenes {
     }
 
     /// <summary>
-    /// The menu; its first sheet is the missions carousel. The game server is the one at
+    /// The menu; its first sheet is the vehicle carousel, then the missions. The game server is the one at
     /// GAME_SERVER_URL (default: the stand-in's port on this machine).
     /// </summary>
     public static MainMenuManager Menu() {
@@ -59,6 +59,10 @@ public static class Scenes {
         menu.Manager.Notification = new GameObject("Notification").AddComponent<SSNotification>();
         menu.Manager.Notification.Label = menu.Manager.Notification.gameObject.AddComponent<UILabel>();
 
+        CarSelectionSheet cars = new GameObject("CarSelectionSheet").AddComponent<CarSelectionSheet>();
+        ShopSheet shop = new GameObject("ShopSheet").AddComponent<ShopSheet>();
+        AdOfferSheet offer = new GameObject("AdOfferSheet").AddComponent<AdOfferSheet>();
+        PhotosSheet photos = new GameObject("PhotosSheet").AddComponent<PhotosSheet>();
         MissionsSheet missions = new GameObject("MissionsSheet").AddComponent<MissionsSheet>();
         OptionsSheet options = new GameObject("OptionsSheet").AddComponent<OptionsSheet>();
         AdvOptionsSheet advOptions = new GameObject("AdvOptionsSheet").AddComponent<AdvOptionsSheet>();
@@ -68,6 +72,12 @@ public static class Scenes {
         ChangeNameSheet profile = new GameObject("ProfileSheet").AddComponent<ChangeNameSheet>();
         SelectSaveSheet select = new GameObject("SelectSaveSheet").AddComponent<SelectSaveSheet>();
 
+        FillCars(cars, shop, offer);
+        cars.NextSheet = missions;
+        missions.PrevSheet = cars;
+        FillOffer(offer, menu);
+        FillPhotos(photos);
+        photos.PrevSheet = cars;
         FillMissions(missions, input, gearbox);
 
         input.PlayerInput = Toggles(input, "Input", 1, input.OnPlayerInputChanged, "重力感应", "方向盘", "按键");
@@ -102,9 +112,138 @@ public static class Scenes {
         select.NextSheet = profile;
         profile.SelectSave = select;
 
-        menu.Sheets = new MenuSheet[] { missions, options, advOptions, input, gearbox, rate, profile, select };
+        menu.Sheets = new MenuSheet[] { cars, missions, options, advOptions, input, gearbox, rate, profile, select, shop, offer, photos };
         MainMenu = menu;
         return menu;
+    }
+
+    /// <summary>
+    /// Vehicles in a carousel (a grid centred on its items, in a clipped panel), each previewed by
+    /// its own car painter, camera and light; paint swatches, upgrade toggles and the bus display
+    /// editor; a viewport camera between two corners.
+    /// </summary>
+    static void FillCars(CarSelectionSheet cars, ShopSheet shop, AdOfferSheet offer) {
+        cars.Shop = shop;
+        shop.PrevSheet = cars;
+        cars.Offer = offer;
+        offer.PrevSheet = cars;
+        cars.OfferBtn = Add<UIButton>(cars, "OfferButton").gameObject;
+        cars.OfferBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(cars.OnOfferButton));
+        cars.NextButton = Add<UIButton>(cars, "Next");
+        cars.NextButton.onClick.Add(new EventDelegate(cars.OnNextButton));
+        cars.XPValue = Add<UILabel>(cars, "XP");
+        cars._defaultPaint = new Texture2D(4, 4);
+        cars.RenderTexs = new RenderTexture[] { new RenderTexture(), new RenderTexture(), new RenderTexture(), new RenderTexture() };
+        cars.Layers = new int[] { 8, 9, 10, 11 };
+
+        GameObject panel = Child(cars.gameObject, "CarPanel");
+        panel.AddComponent<UIPanel>().clipSize = new Vector3(600f, 400f, 0f);
+        GameObject grid = Child(panel, "CarGrid");
+        grid.AddComponent<UIGrid>().cellWidth = 400f;
+        cars.CoC = grid.AddComponent<UICenterOnChild>();
+
+        GameObject item = new GameObject("CarItem");
+        item.AddComponent<UIWidget>();
+        item.AddComponent<UIButton>();
+        CarItem carItem = item.AddComponent<CarItem>();
+        carItem.Tex = item.AddComponent<UITexture>();
+        carItem.ShopButton = Child(item, "Shop").AddComponent<UIButton>();
+        carItem.TweenShop = carItem.ShopButton.gameObject.AddComponent<TweenAlpha>();
+        carItem.TweenShop.enabled = false;
+        Host.MakeAsset(item);
+        cars.CarItemPrefab = item;
+
+        cars.MenuCarsRoot = Child(cars.gameObject, "MenuCars");
+        foreach (VehicleProperties v in GameData.Vehicles) {
+            CarPaintManager painter = Child(cars.MenuCarsRoot, "Car" + v.ID).AddComponent<CarPaintManager>();
+            painter.LockedObject = Child(painter.gameObject, "Locked");
+            painter.ItemLight = Add<Light>(painter, "Light");
+            painter.ItemCamera = Add<Camera>(painter, "Camera");
+            painter.CarPrefab = CarModel(v);
+        }
+
+        cars.PaintContainer = Add<UIWidget>(cars, "Paints");
+        for (int i = 0; i < 3; i++) {
+            PaintHelper paint = Child(cars.PaintContainer.gameObject, "Paint" + i).AddComponent<PaintHelper>();
+            paint.gameObject.AddComponent<UIButton>();
+            paint.gameObject.AddComponent<UIToggle>().group = 20;
+            paint.GetComponent<UIToggle>().onChange.Add(new EventDelegate(paint.OnPaintSelected));
+            paint.Background = paint.gameObject.AddComponent<UISprite>();
+            paint.Face = Add<UISprite>(paint, "Padlock");
+            paint.Face.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(paint.OnLockClicked));
+        }
+        cars.UpgradeContainer = Add<UIWidget>(cars, "Upgrades");
+        for (int i = 0; i < 2; i++) {
+            GameObject upgrade = Child(cars.UpgradeContainer.gameObject, "Upgrade" + i);
+            upgrade.AddComponent<UIButton>();
+            upgrade.AddComponent<UIToggle>();
+            upgrade.AddComponent<VehicleUpgradeHelper>();
+        }
+
+        cars.EditDisplayBtn = Add<UIButton>(cars, "EditDisplay");
+        cars.EditDisplayBtn.onClick.Add(new EventDelegate(cars.OnEditVehicleDisplays));
+        cars.LCDInput = Child(cars.gameObject, "DisplayEditor");
+        cars.LCDInput.SetActive(false);
+        cars.LongLCD = Add<UIInput>(cars.LCDInput.transform, "Long");
+        cars.ShortLCD = Add<UIInput>(cars.LCDInput.transform, "Short");
+
+        Camera main = Add<Camera>(cars, "MenuCamera");
+        main.gameObject.tag = "MainCamera";
+        UIViewport viewport = Add<Camera>(cars, "ViewportCamera").gameObject.AddComponent<UIViewport>();
+        viewport.topLeft = Child(cars.gameObject, "ViewTopLeft").transform;
+        viewport.bottomRight = Child(cars.gameObject, "ViewBottomRight").transform;
+        viewport.topLeft.position = new Vector3(100f, 700f, 0f);
+        viewport.bottomRight.position = new Vector3(700f, 200f, 0f);
+    }
+
+    /// <summary>A vehicle's preview model: its body (a renderer of three material slots) and, on a bus, its displays.</summary>
+    static GameObject CarModel(VehicleProperties v) {
+        GameObject car = new GameObject("Model" + v.ID);
+        GameObject body = Child(car, "Body");
+        body.AddComponent<Renderer>().sharedMaterials = new Material[] { new Material(), new Material(), new Material() };
+        body.AddComponent<MeshFilter>();
+        if (v.GetDefaultGameMode() == GameMode.eBus) {
+            LCDHelper lcd = Child(car, "Displays").AddComponent<LCDHelper>();
+            lcd.Long = new LCDText[] { Add<LCDText>(lcd, "Front"), Add<LCDText>(lcd, "Side") };
+            lcd.Short = new LCDText[] { Add<LCDText>(lcd, "Number") };
+        }
+        Host.MakeAsset(car);
+        return car;
+    }
+
+    /// <summary>The XP bar (a counting label over a slider), the video and offer wall buttons.</summary>
+    static void FillOffer(AdOfferSheet offer, MainMenuManager menu) {
+        offer.MainMenu = menu;
+        offer.XP = Add<VehicleProgress>(offer, "XPBar");
+        offer.XP.ActiveValue = offer.XP.gameObject.AddComponent<UILabel>();
+        offer.XP.gameObject.AddComponent<TweenScale>().enabled = false;
+        offer.XP.Progress = Add<UISlider>(offer.XP, "Bar");
+        offer.XPValue = Add<UILabel>(offer, "XPValue");
+        offer.VideoBtn = Add<UIButton>(offer, "Video");
+        offer.VideoBtn.onClick.Add(new EventDelegate(offer.OnVideo));
+        offer.MoreBtn = Add<UIButton>(offer, "More");
+        offer.MoreBtn.onClick.Add(new EventDelegate(offer.OnWall));
+    }
+
+    /// <summary>A carousel of three photo items (loading sign, image, "i / n" label, delete button), filled as it wraps.</summary>
+    static void FillPhotos(PhotosSheet photos) {
+        GameObject panel = Child(photos.gameObject, "PhotoPanel");
+        panel.AddComponent<UIPanel>();
+        GameObject grid = Child(panel, "PhotoGrid");
+        photos.Grid = grid.AddComponent<UIGrid>();
+        photos.Grid.cellWidth = 100f;
+        photos.Wrap = grid.AddComponent<SSWrapContent>();
+        photos.CoC = grid.AddComponent<UICenterOnChild>();
+        for (int i = 0; i < 3; i++) {
+            GameObject item = Child(grid, "Photo" + i);
+            item.transform.localPosition = new Vector3(i * 100f, 0f, 0f);
+            item.AddComponent<UITexture>();
+            item.AddComponent<Tag>();
+            WidgetHelper widgets = item.AddComponent<WidgetHelper>();
+            widgets.Objects = new GameObject[] { Child(item, "Loading"), Child(item, "Content") };
+            widgets.Widgets = new UIWidget[] { Add<UILabel>(widgets.Objects[1].transform, "Count") };
+            Add<UIButton>(widgets.Objects[1].transform, "Delete").onClick.Add(new EventDelegate(photos.OnDeletePhoto));
+        }
     }
 
     /// <summary>Levels in a carousel (a grid centred on its items, in a clipped panel), their name, day/night and weather buttons.</summary>
@@ -186,24 +325,40 @@ public static class Scenes {
     }
 
     /// <summary>
-    /// Vehicles 0 (bus, the first) and 1 (old taxi), each with levels 0 to 4 (level 2: the
-    /// training track) of 11 missions: 1 to 9 bus stops or taxi customers (races on the track),
-    /// then free drive and a custom route.
+    /// Vehicles 0 (city bus, the first) and 1 (old taxi, 500 XP), each with levels 0 to 4 (level
+    /// 2: the training track) of 11 missions: 1 to 9 bus stops or taxi customers (races on the
+    /// track), then free drive and a custom route; three paints, two upgrades, a streamed body.
     /// </summary>
     static GameDataProperties CreateGameData() {
         GameObject root = new GameObject("GameData");
         GameDataProperties data = root.AddComponent<GameDataProperties>();
-        data.Vehicles = new VehicleProperties[] { Vehicle(root, 0, GameMode.eBus, 0), Vehicle(root, 1, GameMode.eTaxi, 500) };
+        data.Vehicles = new VehicleProperties[] { Vehicle(root, 0, "City Bus", GameMode.eBus, 0), Vehicle(root, 1, "Old Taxi", GameMode.eTaxi, 500) };
         Host.MakeAsset(root);
         return data;
     }
 
-    static VehicleProperties Vehicle(GameObject root, int id, GameMode mode, int unlockCost) {
-        VehicleProperties v = new VehicleProperties { ID = id, UnlockCost = unlockCost };
-        v.Upgrades = new UpgradeProperties[] { new UpgradeProperties(), new UpgradeProperties() };
+    static VehicleProperties Vehicle(GameObject root, int id, string name, GameMode mode, int unlockCost) {
+        VehicleProperties v = Child(root, "Vehicle" + id).AddComponent<VehicleProperties>();
+        v.ID = id;
+        v.DataIdx = id;
+        v.Name = name;
+        v.UnlockCost = unlockCost;
+        v.DirLeftSlot = 1;
+        v.DirRightSlot = 2;
+        v.MeshAssets = new StreamingMeshData[] { new StreamingMeshData { BodyAsset = "body" + id, BodyMeshObject = "Body" } };
+        v.Paints = new PaintProperties[3];
+        string[] colours = { "White", "Red", "Gold" };
+        for (int i = 0; i < 3; i++) {
+            v.Paints[i] = new PaintProperties { Name = colours[i], SpriteName = "Paint" + colours[i], Asset = "paint" + colours[i], UnlockCost = i * 100, Mat = new Material(), Vehicle = v };
+            v.Paints[i].PaintData = new PaintRendererData[] { new PaintRendererData { RendererObject = "Body", MaterialSlot = 0 } };
+        }
+        v.Upgrades = new UpgradeProperties[] {
+            new UpgradeProperties { Name = "Horn", UnlockCost = 0, Vehicle = v },
+            new UpgradeProperties { Name = "Seatbelt", UnlockCost = 200, Vehicle = v }
+        };
         v.Levels = new LevelProperties[5];
         for (int i = 4; i >= 0; i--) {
-            v.Levels[i] = Child(root, "Vehicle" + id + "Level" + i).AddComponent<LevelProperties>();
+            v.Levels[i] = Child(v.gameObject, "Level" + i).AddComponent<LevelProperties>();
             v.Levels[i].LevelData = new LevelData { LevelID = i, Name = "Level " + (i + 1), Missions = new MissionData[11] };
             for (int m = 0; m < 11; m++) {
                 MissionData mission = new MissionData { Mode = m == 9 ? GameMode.eFreedrive : i == 2 ? GameMode.eRace : mode, MaxStops = m + 1, Custom = m == 10 };

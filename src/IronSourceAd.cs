@@ -1,6 +1,6 @@
 /// <summary>
-/// Rewarded videos from the IronSource SDK. Availability is reported as object[] {videoReady,
-/// wallReady} and a watched video's reward as a boxed int.
+/// Rewarded videos and the offer wall from the IronSource SDK. Availability is reported as
+/// object[] {videoReady, wallReady} and a watched video's reward as a boxed int.
 /// </summary>
 public class IronSourceAd : AdOffers
 {
@@ -9,9 +9,11 @@ public class IronSourceAd : AdOffers
 		base.Initialize(userid, onAvailabilityChanged);
 		if (!_init)
 		{
-			IronSourceEvents.onRewardedVideoAvailabilityChangedEvent += OnVideoAvailabilityChanged;
+			IronSourceEvents.onRewardedVideoAvailabilityChangedEvent += OnAvailabilityChanged;
 			IronSourceEvents.onRewardedVideoAdRewardedEvent += OnVideoRewarded;
 			IronSourceEvents.onRewardedVideoAdShowFailedEvent += OnVideoFailed;
+			IronSourceEvents.onOfferwallAvailableEvent += OnAvailabilityChanged;
+			IronSourceEvents.onOfferwallClosedEvent += OnWallClosed;
 			_init = true;
 		}
 		IronSource.Agent.setUserId(userid);
@@ -19,9 +21,11 @@ public class IronSourceAd : AdOffers
 
 	public override void UnInitialize()
 	{
-		IronSourceEvents.onRewardedVideoAvailabilityChangedEvent -= OnVideoAvailabilityChanged;
+		IronSourceEvents.onRewardedVideoAvailabilityChangedEvent -= OnAvailabilityChanged;
 		IronSourceEvents.onRewardedVideoAdRewardedEvent -= OnVideoRewarded;
 		IronSourceEvents.onRewardedVideoAdShowFailedEvent -= OnVideoFailed;
+		IronSourceEvents.onOfferwallAvailableEvent -= OnAvailabilityChanged;
+		IronSourceEvents.onOfferwallClosedEvent -= OnWallClosed;
 		_init = false;
 		base.UnInitialize();
 	}
@@ -34,11 +38,24 @@ public class IronSourceAd : AdOffers
 		IronSource.Agent.showRewardedVideo();
 	}
 
+	public override bool IsWallReady() { return _init && IronSource.Agent.isOfferwallAvailable(); }
+
+	public override void ShowWall(SSTools.CallbackArg onCompleted)
+	{
+		base.ShowWall(onCompleted);
+		IronSource.Agent.showOfferwall();
+	}
+
 	public override void OnPause(bool pause) { IronSource.Agent.onApplicationPause(pause); }
 
-	void OnVideoAvailabilityChanged(bool available)
+	void OnAvailabilityChanged(bool available)
 	{
-		if (_onAvailabilityChanged != null) _onAvailabilityChanged(new object[] { available, IsWallReady() });
+		if (_onAvailabilityChanged != null) _onAvailabilityChanged(new object[] { IsVideoReady(), IsWallReady() });
+	}
+
+	void OnWallClosed()
+	{
+		if (_onWallCompleted != null) _onWallCompleted(null);
 	}
 
 	void OnVideoRewarded(IronSourcePlacement placement)

@@ -1,5 +1,5 @@
 using System;
-using SSTools;
+using static SSTools;
 using UnityEngine;
 /// <summary>
 /// Animates an XP label counting from XPBegin to XPEnd in steps over about Duration seconds, with

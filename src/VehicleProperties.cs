@@ -1,22 +1,41 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
-/// A vehicle's content (levels, upgrades) and the player's progress with it.
+/// A vehicle's content (levels, paints, upgrades, streamed meshes, light slots) and the player's
+/// progress with it. DataIdx is its index in the game data's Vehicles.
 /// </summary>
-[Serializable]
-public class VehicleProperties {
+public class VehicleProperties : MonoBehaviour {
     public int ID;
+    public string Name;
+    public int DataIdx;
     public int XP;
     public int UnlockCost;  // the player's XP that unlocks the vehicle
     public int ActiveLevel;
     public int ActivePaint;
+    public int DirLeftSlot = -1;  // material slots of the lights that take the paint, -1 for none
+    public int DirRightSlot = -1;
+    public int BrakePaintSlot = -1;
+    public int ReversePaintSlot = -1;
     public LevelProperties[] Levels;
+    public PaintProperties[] Paints;
     public UpgradeProperties[] Upgrades;
+    public StreamingMeshData[] MeshAssets;
+    public VehicleSection[] Sections;
 
     public LevelProperties GetActiveLevel() {
         return Levels[ActiveLevel];
+    }
+
+    public PaintProperties GetActivePaint() {
+        return Paints[ActivePaint];
+    }
+
+    /// <summary>The mode of the first level's first mission.</summary>
+    public GameMode GetDefaultGameMode() {
+        return Levels[0].LevelData.Missions[0].Mode;
     }
 
     internal IDictionary Data {

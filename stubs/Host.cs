@@ -299,6 +299,7 @@ public static class Host {
     static GameObject CopyTree(GameObject source, Transform parent, Dictionary<Object, Object> map) {
         GameObject go = new GameObject(source.name);
         go.layer = source.layer;
+        go.tag = source.tag;
         go._activeSelf = source.activeSelf;
         go.transform.SetParent(parent);
         map[source] = go;
@@ -317,6 +318,7 @@ public static class Host {
     static void CopyFields(Component from, Component to, Dictionary<Object, Object> map) {
         if (from is Transform t) {
             to.transform.localPosition = t.localPosition;
+            to.transform.localRotation = t.localRotation;
             to.transform.localScale = t.localScale;
             return;
         }

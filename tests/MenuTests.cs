@@ -15,8 +15,7 @@ public class MenuTests {
         LocalPlayer local = LocalPlayer.Instance();
         Assert.True(PlayerPrefs.HasKey("save"));
         Assert.True(local.SaveGameLoaded);
-        Assert.Equal(new List<bool> { true, false, false, false, false, false, false, false },
-            new List<MenuSheet>(scene.Menu.Sheets).ConvertAll(s => s.gameObject.activeSelf));
+        Assert.Equal(new[] { scene.Menu.Sheets[0] }, System.Array.FindAll(scene.Menu.Sheets, s => s.gameObject.activeSelf));
         local.XP = 500;
         local.Save(Scenes.GameData);
 
@@ -45,6 +44,7 @@ public class MenuTests {
     public void NextAndPrevFadeSheetsInOrderAndLastNextStartsTheLevel() {
         List<string> log = new List<string>();
         MainMenuManager menu = null;
+        Scenes.Register();
         Host.RegisterScene("Menu", () => {
             menu = Scenes.Menu();
             RecordingSheet a = new GameObject("A").AddComponent<RecordingSheet>();
@@ -54,7 +54,6 @@ public class MenuTests {
             b.PrevSheet = a;
             menu.Sheets = new MenuSheet[] { a, b };
         });
-        Scenes.GameData = TestHost.GameData();
         Host.LoadScene("Menu");
         Host.Run(0.5f);
         RecordingSheet first = (RecordingSheet)menu.Sheets[0], second = (RecordingSheet)menu.Sheets[1];

@@ -14,6 +14,9 @@ public class MissionsTests {
         _sheet = _scene.Sheet<MissionsSheet>();
         _local = LocalPlayer.Instance();
         _bus = Scenes.GameData.GetVehicle(0);
+        _scene.Show(_sheet);
+        _scene.StepUntil(() => true);
+        _scene.Seen.Clear();
     }
 
     List<Transform> Levels() {

@@ -40,7 +40,8 @@ public static class TestHost {
     }
 
     static VehicleProperties Vehicle(int id) {
-        VehicleProperties v = new VehicleProperties { ID = id };
+        VehicleProperties v = new GameObject("Vehicle" + id).AddComponent<VehicleProperties>();
+        v.ID = id;
         v.Upgrades = new UpgradeProperties[] { new UpgradeProperties(), new UpgradeProperties() };
         v.Levels = new LevelProperties[3];
         for (int i = 2; i >= 0; i--) {

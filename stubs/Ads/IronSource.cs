@@ -1,6 +1,6 @@
-// Stand-in for the IronSource rewarded-video SDK: there is no ad network here. A video is
-// available when the host (a test) says so with SetRewardedVideo; showing it completes at once and
-// rewards the amount the host set.
+// Stand-in for the IronSource rewarded-video and offer wall SDK: there is no ad network here. A
+// video or the wall is available when the host (a test) says so (SetRewardedVideo, SetOfferwall);
+// showing a video completes at once and rewards the amount the host set; the wall closes at once.
 using System;
 
 public class IronSource {
@@ -8,6 +8,7 @@ public class IronSource {
 
     bool _available;
     int _rewardAmount;
+    bool _wall;
 
     public void setUserId(string userId) { }
 
@@ -20,6 +21,20 @@ public class IronSource {
     public void showRewardedVideo() {
         if (_available) IronSourceEvents.Rewarded(new IronSourcePlacement(_rewardAmount));
         else IronSourceEvents.ShowFailed(new IronSourceError());
+    }
+
+    public bool isOfferwallAvailable() {
+        return _wall;
+    }
+
+    public void showOfferwall() {
+        IronSourceEvents.OfferwallClosed();
+    }
+
+    /// <summary>The host's part: whether the ad network has an offer wall.</summary>
+    public void SetOfferwall(bool available) {
+        _wall = available;
+        IronSourceEvents.OfferwallAvailable(available);
     }
 
     /// <summary>The host's part: whether the ad network has a video, and what watching it earns.</summary>
@@ -48,6 +63,8 @@ public static class IronSourceEvents {
     public static event Action<bool> onRewardedVideoAvailabilityChangedEvent;
     public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
     public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
+    public static event Action<bool> onOfferwallAvailableEvent;
+    public static event Action onOfferwallClosedEvent;
 
     internal static void AvailabilityChanged(bool available) {
         if (onRewardedVideoAvailabilityChangedEvent != null) onRewardedVideoAvailabilityChangedEvent(available);
@@ -61,7 +78,17 @@ public static class IronSourceEvents {
         if (onRewardedVideoAdShowFailedEvent != null) onRewardedVideoAdShowFailedEvent(error);
     }
 
+    internal static void OfferwallAvailable(bool available) {
+        if (onOfferwallAvailableEvent != null) onOfferwallAvailableEvent(available);
+    }
+
+    internal static void OfferwallClosed() {
+        if (onOfferwallClosedEvent != null) onOfferwallClosedEvent();
+    }
+
     internal static void Reset() {
+        onOfferwallAvailableEvent = null;
+        onOfferwallClosedEvent = null;
         onRewardedVideoAvailabilityChangedEvent = null;
         onRewardedVideoAdRewardedEvent = null;
         onRewardedVideoAdShowFailedEvent = null;

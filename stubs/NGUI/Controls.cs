@@ -2,7 +2,7 @@
 // set, when the host taps it (Host.Tap) and only while it is enabled. Setting a toggle's or a
 // slider's value runs its onChange with UIToggle.current / UIProgressBar.current set; a toggle
 // in a group unchecks the others of its group first. A grid lays its children out in a row; centring
-// on a child moves the panel's view onto it.
+// on a child moves the panel's view onto it; a wrap content fills its children in as items.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -122,6 +122,26 @@ public class UICenterOnChild : MonoBehaviour {
     }
 }
 
+/// <summary>Fills its children in as items: the child at local x = i * itemSize shows item i.</summary>
+public class UIWrapContent : MonoBehaviour {
+    public delegate void OnInitializeItem(GameObject go, int wrapIndex, int realIndex);
+
+    public OnInitializeItem onInitializeItem;
+    public int itemSize = 100;
+
+    protected virtual void Start() {
+        UpdateItems();
+    }
+
+    protected void UpdateItems() {
+        if (onInitializeItem == null) return;
+        for (int i = 0; i < transform.childCount; i++) {
+            Transform child = transform.GetChild(i);
+            onInitializeItem(child.gameObject, i, Mathf.RoundToInt(child.localPosition.x / itemSize));
+        }
+    }
+}
+
 public static class NGUITools {
     /// <summary>A copy of the prefab under the parent, on the parent's layer.</summary>
     public static GameObject AddChild(GameObject parent, GameObject prefab) {
@@ -130,6 +150,11 @@ public static class NGUITools {
         go.transform.localScale = Vector3.one;
         go.layer = parent.layer;
         return go;
+    }
+
+    public static void SetLayer(GameObject go, int layer) {
+        go.layer = layer;
+        for (int i = 0; i < go.transform.childCount; i++) SetLayer(go.transform.GetChild(i).gameObject, layer);
     }
 
     public static T FindInParents<T>(GameObject go) where T : Component {

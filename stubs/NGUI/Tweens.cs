@@ -21,15 +21,42 @@ public abstract class UITweener : MonoBehaviour {
         enabled = true;
     }
 
+    /// <summary>Back to the start of the direction it plays in.</summary>
+    public void ResetToBeginning() {
+        _factor = _direction > 0f ? 0f : 1f;
+        OnUpdate(_factor);
+    }
+
     void Update() {
         _factor = Math.Clamp(_factor + _direction * Time.deltaTime / duration, 0f, 1f);
+        OnUpdate(_factor);
         if (_direction > 0f ? _factor < 1f : _factor > 0f) return;
         enabled = false;
         foreach (EventDelegate d in onFinished.ToArray()) d.Execute();
     }
+
+    protected virtual void OnUpdate(float factor) { }
 }
 
-public class TweenAlpha : UITweener { }
+public class TweenAlpha : UITweener {
+    public float from = 0f;
+    public float to = 1f;
+
+    public float value { get; set; }
+
+    protected override void OnUpdate(float factor) {
+        value = from + (to - from) * factor;
+    }
+}
+
+public class TweenScale : UITweener {
+    public Vector3 from = Vector3.one;
+    public Vector3 to = Vector3.one;
+
+    protected override void OnUpdate(float factor) {
+        transform.localScale = Vector3.Lerp(from, to, factor);
+    }
+}
 
 public class EventDelegate {
     public delegate void Callback();

@@ -37,6 +37,10 @@ public class UISprite : UIWidget {
     public string spriteName { get; set; }
 }
 
+public class UITexture : UIWidget {
+    public Texture mainTexture { get; set; }
+}
+
 public class UIPanel : UIRect {
     public delegate void OnClippingMoved(UIPanel panel);
 

@@ -5,6 +5,7 @@ using System;
 namespace UnityEngine {
     public class Light : Behaviour {
         public float intensity { get; set; } = 1f;
+        public int cullingMask { get; set; } = -1;
     }
 
     public class AudioSource : Behaviour {
@@ -17,4 +18,17 @@ namespace UnityEngine {
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class RequireComponent : Attribute {
+        public RequireComponent(Type requiredComponent) { }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ExecuteInEditMode : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AddComponentMenu : Attribute {
+        public AddComponentMenu(string menuName) { }
+    }
 }

@@ -24,6 +24,7 @@ namespace UnityEngine {
         }
 
         public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
 
         public bool activeSelf {
             get { return _activeSelf; }
@@ -59,6 +60,28 @@ namespace UnityEngine {
             return default(T);
         }
 
+        public T GetComponentInChildren<T>() {
+            T found = activeInHierarchy ? GetComponent<T>() : default(T);
+            for (int i = 0; found == null && i < _transform.childCount; i++) {
+                found = _transform.GetChild(i).gameObject.GetComponentInChildren<T>();
+            }
+            return found;
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive) {
+            List<T> found = new List<T>();
+            Collect(found, includeInactive);
+            return found.ToArray();
+        }
+
+        void Collect<T>(List<T> found, bool includeInactive) {
+            if (!includeInactive && !activeInHierarchy) return;
+            foreach (Component c in _components) {
+                if (c is T t && c) found.Add(t);
+            }
+            foreach (Transform child in _transform._children) child.gameObject.Collect(found, includeInactive);
+        }
+
         /// <summary>The first active object of the loaded scene with that name.</summary>
         public static GameObject Find(string name) {
             return Host.Find(go => go.name == name && go.activeInHierarchy);
@@ -70,19 +93,25 @@ namespace UnityEngine {
         Transform _parent;
 
         public Vector3 localPosition { get; set; }
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        /// <summary>In the world: the parents' positions and scales applied to the local position.</summary>
+        /// <summary>In the world: the parents' scales, rotations and positions applied to the local position.</summary>
         public Vector3 position {
-            get { return _parent == null ? localPosition : _parent.position + Vector3.Scale(_parent.lossyScale, localPosition); }
+            get { return _parent == null ? localPosition : _parent.position + _parent.rotation * Vector3.Scale(_parent.lossyScale, localPosition); }
             set {
                 if (_parent == null) {
                     localPosition = value;
                     return;
                 }
-                Vector3 d = value - _parent.position, s = _parent.lossyScale;
+                Vector3 d = _parent.rotation.inverse * (value - _parent.position), s = _parent.lossyScale;
                 localPosition = new Vector3(d.x / s.x, d.y / s.y, d.z / s.z);
             }
+        }
+
+        public Quaternion rotation {
+            get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
+            set { localRotation = _parent == null ? value : _parent.rotation.inverse * value; }
         }
 
         internal Vector3 lossyScale {

@@ -43,6 +43,18 @@ namespace UnityEngine {
         public static void DestroyImmediate(Object obj) {
             Host.DestroyNow(obj);
         }
+
+        /// <summary>
+        /// Copies the whole object tree, each component field by field; references into the copied
+        /// tree point at the copies, which wake once all are in place.
+        /// </summary>
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
+            GameObject source = original as GameObject ?? (original as Component).gameObject;
+            GameObject copy = Host.Clone(source, null);
+            copy.transform.position = position;
+            copy.transform.rotation = rotation;
+            return original is GameObject ? copy as T : copy.GetComponent<T>();
+        }
     }
 
     public class Component : Object {

@@ -86,6 +86,23 @@ namespace UnityEngine {
         public static int RoundToInt(float f) {
             return (int)Math.Round(f);
         }
+
+        public static int CeilToInt(float f) {
+            return (int)Math.Ceiling(f);
+        }
+
+        public static int Clamp(int value, int min, int max) {
+            return Math.Clamp(value, min, max);
+        }
+
+        public static float Clamp01(float value) {
+            return Math.Clamp(value, 0f, 1f);
+        }
+
+        public static float MoveTowards(float current, float target, float maxDelta) {
+            if (Math.Abs(target - current) <= maxDelta) return target;
+            return current + Math.Sign(target - current) * maxDelta;
+        }
     }
 
     public static class Random {
