@@ -63,6 +63,7 @@ public static class Scenes {
         ShopSheet shop = new GameObject("ShopSheet").AddComponent<ShopSheet>();
         AdOfferSheet offer = new GameObject("AdOfferSheet").AddComponent<AdOfferSheet>();
         PhotosSheet photos = new GameObject("PhotosSheet").AddComponent<PhotosSheet>();
+        MenuSheet boards = new GameObject("LeaderboardSheet").AddComponent<MenuSheet>();
         MissionsSheet missions = new GameObject("MissionsSheet").AddComponent<MissionsSheet>();
         OptionsSheet options = new GameObject("OptionsSheet").AddComponent<OptionsSheet>();
         AdvOptionsSheet advOptions = new GameObject("AdvOptionsSheet").AddComponent<AdvOptionsSheet>();
@@ -78,6 +79,8 @@ public static class Scenes {
         FillOffer(offer, menu);
         FillPhotos(photos);
         photos.PrevSheet = cars;
+        boards.PrevSheet = cars;
+        menu.Leaderboards = FillLeaderboards(boards);
         FillMissions(missions, input, gearbox);
 
         input.PlayerInput = Toggles(input, "Input", 1, input.OnPlayerInputChanged, "重力感应", "方向盘", "按键");
@@ -112,7 +115,7 @@ public static class Scenes {
         select.NextSheet = profile;
         profile.SelectSave = select;
 
-        menu.Sheets = new MenuSheet[] { cars, missions, options, advOptions, input, gearbox, rate, profile, select, shop, offer, photos };
+        menu.Sheets = new MenuSheet[] { cars, missions, options, advOptions, input, gearbox, rate, profile, select, shop, offer, photos, boards };
         MainMenu = menu;
         return menu;
     }
@@ -244,6 +247,38 @@ public static class Scenes {
             widgets.Widgets = new UIWidget[] { Add<UILabel>(widgets.Objects[1].transform, "Count") };
             Add<UIButton>(widgets.Objects[1].transform, "Delete").onClick.Add(new EventDelegate(photos.OnDeletePhoto));
         }
+    }
+
+    /// <summary>
+    /// The distance and game time boards side by side in a carousel; each shows its rows in eight
+    /// reused row objects (rank and name, value), with a loading sign and a Show Me button.
+    /// </summary>
+    static LeaderboardManager FillLeaderboards(MenuSheet sheet) {
+        LeaderboardManager manager = Child(sheet.gameObject, "Leaderboards").AddComponent<LeaderboardManager>();
+        GameObject panel = Child(manager.gameObject, "BoardPanel");
+        panel.AddComponent<UIPanel>();
+        manager.CoC = Child(panel, "BoardGrid").AddComponent<UICenterOnChild>();
+        manager.Leaderboards = new Leaderboard[] {
+            Board<LeaderboardDistance>(manager.CoC, "distance", 0), Board<LeaderboardGameTime>(manager.CoC, "gametime", 1)
+        };
+        return manager;
+    }
+
+    static Leaderboard Board<T>(UICenterOnChild grid, string name, int i) where T : Leaderboard {
+        Leaderboard board = Add<T>(grid, name);
+        board.transform.localPosition = new Vector3(i * 1000f, 0f, 0f);
+        board.URL = "/leaderboard/" + name;
+        board.Loading = Child(board.gameObject, "Loading");
+        board.ShowMe = Add<UILabel>(board, "ShowMe");
+        board.ShowMe.text = "Show Me";
+        board.ShowMe.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(board.OnShowMeToggle));
+        board.Wrap = Add<SSWrapTable>(board, "Rows");
+        for (int r = 0; r < 8; r++) {
+            GameObject row = Child(board.Wrap.gameObject, "Row" + r);
+            Add<UILabel>(row.transform, "Name");
+            Add<UILabel>(row.transform, "Value");
+        }
+        return board;
     }
 
     /// <summary>Levels in a carousel (a grid centred on its items, in a clipped panel), their name, day/night and weather buttons.</summary>

@@ -27,13 +27,17 @@ public class ProfileSyncTests : IDisposable {
     }
 
     /// <summary>Another player's client, talking to the server directly.</summary>
-    IDictionary Post(string path, params string[] fields) {
+    public static IDictionary Post(GameServer server, string path, params string[] fields) {
         Dictionary<string, string> form = new Dictionary<string, string>();
         for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
         using (HttpClient http = new HttpClient()) {
-            HttpResponseMessage reply = http.PostAsync(_server.Url + path, new FormUrlEncodedContent(form)).Result;
+            HttpResponseMessage reply = http.PostAsync(server.Url + path, new FormUrlEncodedContent(form)).Result;
             return (IDictionary)Json.Deserialize(reply.Content.ReadAsStringAsync().Result);
         }
+    }
+
+    IDictionary Post(string path, params string[] fields) {
+        return Post(_server, path, fields);
     }
 
     /// <summary>A profile of another player with a password, its devices and a stored save.</summary>

@@ -63,4 +63,17 @@ public class ToolsTests {
         a.Clear();
         Assert.Empty((IDictionary)a.Serialize());
     }
+
+    [Fact]
+    public void ChunkListKeepsRunsAndDropsTheFarthestChunk() {
+        SSChunkList<string> rows = new SSChunkList<string>(2, 10);
+        for (int i = 5; i < 20; i++) rows[i] = "r" + i;
+        Assert.Equal(5, rows.GetMinIndex(12));
+        Assert.Equal(19, rows.GetMaxIndex(12));
+        Assert.Null(rows[4]);
+        rows[24] = "r24";  // a third chunk drops the first, the farthest
+        Assert.Null(rows[5]);
+        Assert.Equal(10, rows.GetMinIndex(12));
+        Assert.Equal("r24", rows[24]);
+    }
 }

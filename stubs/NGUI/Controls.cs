@@ -105,6 +105,8 @@ public class UIGrid : MonoBehaviour {
     }
 }
 
+public class UIScrollView : MonoBehaviour { }
+
 public class SpringPanel : MonoBehaviour {
     public delegate void OnFinished();
 }

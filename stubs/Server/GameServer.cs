@@ -1,6 +1,7 @@
-// Stand-in for the game's server: player profiles (name, password, devices) and their saves,
-// served as JSON over HTTP on 127.0.0.1. The port, the save serial's salt (offset) and the number
-// of devices a profile may have are settings. Profiles are kept in memory.
+// Stand-in for the game's server: player profiles (name, password, devices) and their saves, and
+// the leaderboards, served as JSON over HTTP on 127.0.0.1. The port, the save serial's salt
+// (offset) and the number of devices a profile may have are settings. Profiles are kept in
+// memory; a board's rows are set by whoever starts the server (a data file, a test).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -29,6 +30,7 @@ public class GameServer : IDisposable {
     readonly string _offset;
     readonly int _deviceSlots;
     readonly List<Profile> _profiles = new List<Profile>();
+    readonly Dictionary<string, List<KeyValuePair<string, long>>> _boards = new Dictionary<string, List<KeyValuePair<string, long>>>();
 
     public string Url { get; }
 
@@ -73,16 +75,47 @@ public class GameServer : IDisposable {
             switch (context.Request.Url.AbsolutePath) {
                 case "/ptsauth/save/": reply = SaveProfile(form); break;
                 case "/ptsauth/putsave/": reply = PutSave(form); break;
-                default:
-                    context.Response.StatusCode = 404;
-                    reply = new Dictionary<string, object> { { "error", "errNotFound" } };
-                    break;
+                default: reply = Board(context.Request.Url.AbsolutePath.Trim('/')); break;
             }
         }
         byte[] bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
         context.Response.ContentType = "application/json";
         context.Response.OutputStream.Write(bytes, 0, bytes.Length);
         context.Response.Close();
+    }
+
+    /// <summary>The board's rows (name, value), kept best first.</summary>
+    public void SetBoard(string board, IEnumerable<KeyValuePair<string, long>> rows) {
+        lock (_profiles) {
+            List<KeyValuePair<string, long>> list = new List<KeyValuePair<string, long>>(rows);
+            list.Sort((a, b) => b.Value.CompareTo(a.Value));
+            _boards[board] = list;
+        }
+    }
+
+    /// <summary>
+    /// "board/from-count": that many rows from rank index from. "board/id": 24 rows around that
+    /// profile's row, with the rank index of the first as "offset".
+    /// </summary>
+    Dictionary<string, object> Board(string path) {
+        int slash = path.LastIndexOf('/');
+        List<KeyValuePair<string, long>> rows;
+        if (slash < 0 || !_boards.TryGetValue(path.Substring(0, slash), out rows)) return new Dictionary<string, object> { { "error", "errNotAvailable" } };
+        string[] range = path.Substring(slash + 1).Split('-');
+        int from, count = 24;
+        if (range.Length == 2) {
+            from = int.Parse(range[0]);
+            count = int.Parse(range[1]);
+        }
+        else {
+            Profile p = Find(range[0]);
+            int rank = p == null ? -1 : rows.FindIndex(r => r.Key == p.Name);
+            if (rank < 0) return new Dictionary<string, object> { { "error", "errNotAvailable" } };
+            from = Math.Max(0, rank - count / 2);
+        }
+        List<object[]> data = new List<object[]>();
+        for (int i = from; i < Math.Min(rows.Count, from + count); i++) data.Add(new object[] { rows[i].Key, rows[i].Value });
+        return new Dictionary<string, object> { { "data", data }, { "offset", from } };
     }
 
     Profile Find(string id) {
