@@ -12,6 +12,8 @@ public static class Scenes {
         Host.RegisterScene("Intro", Intro);
         Host.RegisterScene("LevelLoader", () => LevelLoader());
         Host.RegisterScene("Menu", () => Menu());
+        Host.RegisterScene("TrainingTrack", () => Levels.RouteLevel());
+        Host.RegisterScene("IW_World", () => Levels.OpenWorld());
     }
 
     /// <summary>The logo fades in; its end is the intro's end. The title waits, stopped.</summary>
@@ -319,13 +321,13 @@ public static class Scenes {
         missions.LevelItemPrefab = item;
     }
 
-    static GameObject Child(GameObject parent, string name) {
+    internal static GameObject Child(GameObject parent, string name) {
         GameObject go = new GameObject(name);
         go.transform.parent = parent.transform;
         return go;
     }
 
-    static T Add<T>(Component parent, string name) where T : Component {
+    internal static T Add<T>(Component parent, string name) where T : Component {
         return Child(parent.gameObject, name).AddComponent<T>();
     }
 
@@ -361,8 +363,8 @@ public static class Scenes {
 
     /// <summary>
     /// Vehicles 0 (city bus, the first) and 1 (old taxi, 500 XP), each with levels 0 to 4 (level
-    /// 2: the training track) of 11 missions: 1 to 9 bus stops or taxi customers (races on the
-    /// track), then free drive and a custom route; three paints, two upgrades, a streamed body.
+    /// 2: the training track) of 11 missions: 1 to 9 bus stops or taxi customers, then free drive
+    /// and a custom route; three paints, two upgrades, a streamed body.
     /// </summary>
     static GameDataProperties CreateGameData() {
         GameObject root = new GameObject("GameData");
@@ -396,7 +398,7 @@ public static class Scenes {
             v.Levels[i] = Child(v.gameObject, "Level" + i).AddComponent<LevelProperties>();
             v.Levels[i].LevelData = new LevelData { LevelID = i, Name = "Level " + (i + 1), Missions = new MissionData[11] };
             for (int m = 0; m < 11; m++) {
-                MissionData mission = new MissionData { Mode = m == 9 ? GameMode.eFreedrive : i == 2 ? GameMode.eRace : mode, MaxStops = m + 1, Custom = m == 10 };
+                MissionData mission = new MissionData { Mode = m == 9 ? GameMode.eFreedrive : mode, MaxStops = m + 1, Custom = m == 10 };
                 v.Levels[i].LevelData.Missions[m] = mission;
             }
             if (i < 4) v.Levels[i].UnlockLevel = v.Levels[i + 1];

@@ -20,3 +20,9 @@ public enum GearboxType {
 
 public enum MenuMode {
 }
+
+// Bus stops (1) and taxi stands (2) of the open world.
+public enum IWDestinationType {
+    IWDestination1,
+    IWDestination2
+}

@@ -1,7 +1,8 @@
 using System.Collections;
 
 /// <summary>
-/// One logged run's stats, kept as a dictionary in the profile's stats list.
+/// One logged run's stats (passengers carried, crashes), kept as a dictionary in the profile's
+/// stats list.
 /// </summary>
 public class Stats {
     IDictionary _dict;
@@ -12,5 +13,20 @@ public class Stats {
 
     public IDictionary Dict {
         get { return _dict; }
+    }
+
+    public int BusPassengers {
+        get { return SSTools.GetDictInt("BusPassengers", _dict); }
+        set { _dict["BusPassengers"] = value; }
+    }
+
+    public int TaxiPassengers {
+        get { return SSTools.GetDictInt("TaxiPassengers", _dict); }
+        set { _dict["TaxiPassengers"] = value; }
+    }
+
+    public int CrashCount {
+        get { return SSTools.GetDictInt("CrashCount", _dict); }
+        set { _dict["CrashCount"] = value; }
     }
 }

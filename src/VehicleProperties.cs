@@ -15,6 +15,7 @@ public class VehicleProperties : MonoBehaviour {
     public int UnlockCost;  // the player's XP that unlocks the vehicle
     public int ActiveLevel;
     public int ActivePaint;
+    public int StationCam;  // the stop camera a bus starts with
     public int DirLeftSlot = -1;  // material slots of the lights that take the paint, -1 for none
     public int DirRightSlot = -1;
     public int BrakePaintSlot = -1;

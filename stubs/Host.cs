@@ -85,6 +85,26 @@ public static class Host {
         Send(target, "OnSelect", selected);
     }
 
+    /// <summary>The player presses (true) or releases a control: its OnPress runs.</summary>
+    public static void Press(GameObject target, bool pressed) {
+        foreach (Component c in target._components.ToArray()) Send(c, "OnPress", pressed);
+    }
+
+    /// <summary>
+    /// The physics engine's part: the two colliders start (or stop) touching, and the objects of
+    /// both are told, each of the other, with OnTriggerEnter (or OnTriggerExit).
+    /// </summary>
+    public static void Trigger(Collider a, Collider b, bool enter) {
+        string message = enter ? "OnTriggerEnter" : "OnTriggerExit";
+        foreach (Component c in a.gameObject._components.ToArray()) Send(c, message, b);
+        foreach (Component c in b.gameObject._components.ToArray()) Send(c, message, a);
+    }
+
+    /// <summary>The phone's tilt, as the accelerometer reads it.</summary>
+    public static void SetAcceleration(Vector3 acceleration) {
+        Input.acceleration = acceleration;
+    }
+
     /// <summary>The key is down during the next frame.</summary>
     public static void PressKey(KeyCode key) {
         _keysNext.Add(key);
@@ -125,6 +145,7 @@ public static class Host {
         SignInSeconds = 1f;
         EchoLabels = false;
         Time.time = 0;
+        Input.acceleration = Vector3.zero;
         Time.deltaTime = 0;
         Screen.Reset();
         QualitySettings.Level = 1;
@@ -152,6 +173,7 @@ public static class Host {
                 Send(mb, "Start");
             }
         }
+        foreach (MonoBehaviour mb in live) if (mb._started && Runs(mb)) Send(mb, "FixedUpdate");
         foreach (MonoBehaviour mb in live) if (mb._started && Runs(mb)) Send(mb, "Update");
         RunTimers();
         RunRoutines(false);
@@ -273,6 +295,10 @@ public static class Host {
         return _objects.Find(match);
     }
 
+    internal static List<GameObject> FindAll(Predicate<GameObject> match) {
+        return _objects.FindAll(match);
+    }
+
     /// <summary>
     /// Copies a whole object tree under the parent: each component field by field, references
     /// into the copied tree pointed at the copies. The copies wake once all are in place.
@@ -301,7 +327,7 @@ public static class Host {
         go.layer = source.layer;
         go.tag = source.tag;
         go._activeSelf = source.activeSelf;
-        go.transform.SetParent(parent);
+        go.transform.SetParent(parent, false);
         map[source] = go;
         map[source.transform] = go.transform;
         foreach (Component c in source._components) {
@@ -388,7 +414,7 @@ public static class Host {
             foreach (Component c in go._components.ToArray()) {
                 if (!(c is Transform)) DestroyNow(c);
             }
-            go.transform.SetParent(null);
+            go.transform.SetParent(null, false);
             go.transform._destroyed = true;
             go._destroyed = true;
             _objects.Remove(go);

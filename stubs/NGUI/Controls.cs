@@ -83,6 +83,22 @@ public class UIProgressBar : MonoBehaviour {
 
 public class UISlider : UIProgressBar { }
 
+/// <summary>Hands the object's presses (Host.Press) to onPress.</summary>
+public class UIEventListener : MonoBehaviour {
+    public delegate void BoolDelegate(GameObject go, bool state);
+
+    public BoolDelegate onPress;
+
+    public static UIEventListener Get(GameObject go) {
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        return listener != null ? listener : go.AddComponent<UIEventListener>();
+    }
+
+    void OnPress(bool pressed) {
+        if (onPress != null) onPress(gameObject, pressed);
+    }
+}
+
 public class UIInput : MonoBehaviour {
     public string value { get; set; } = string.Empty;
     public string defaultText { get; set; } = string.Empty;

@@ -21,6 +21,15 @@ public abstract class UITweener : MonoBehaviour {
         enabled = true;
     }
 
+    public void SetOnFinished(EventDelegate.Callback del) {
+        onFinished.Clear();
+        onFinished.Add(new EventDelegate(del));
+    }
+
+    public void AddOnFinished(EventDelegate.Callback del) {
+        onFinished.Add(new EventDelegate(del));
+    }
+
     /// <summary>Back to the start of the direction it plays in.</summary>
     public void ResetToBeginning() {
         _factor = _direction > 0f ? 0f : 1f;
@@ -55,6 +64,18 @@ public class TweenScale : UITweener {
 
     protected override void OnUpdate(float factor) {
         transform.localScale = Vector3.Lerp(from, to, factor);
+    }
+}
+
+/// <summary>Moves and turns its object from one transform's place to another's.</summary>
+public class TweenTransform : UITweener {
+    public Transform from;
+    public Transform to;
+
+    protected override void OnUpdate(float factor) {
+        if (from == null || to == null) return;
+        transform.position = Vector3.Lerp(from.position, to.position, factor);
+        transform.rotation = factor < 1f ? from.rotation : to.rotation;
     }
 }
 

@@ -10,6 +10,20 @@ namespace UnityEngine {
 
     public class AudioSource : Behaviour {
         public float volume { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool isPlaying { get; private set; }
+
+        public void Play() {
+            isPlaying = true;
+        }
+
+        public void PlayDelayed(float delay) {
+            isPlaying = true;
+        }
+
+        public void Stop() {
+            isPlaying = false;
+        }
     }
 
     public class Texture : Object {

@@ -45,7 +45,9 @@ namespace UnityEngine {
             return (T)AddComponent(typeof(T));
         }
 
+        /// <summary>An object has one transform: asking for another gives it.</summary>
         public Component AddComponent(Type type) {
+            if (type == typeof(Transform)) return _transform;
             Component c = (Component)Activator.CreateInstance(type, true);
             c._gameObject = this;
             _components.Add(c);
@@ -82,6 +84,19 @@ namespace UnityEngine {
             foreach (Transform child in _transform._children) child.gameObject.Collect(found, includeInactive);
         }
 
+        public T GetComponentInParent<T>() {
+            for (Transform t = _transform; t != null; t = t.parent) {
+                T found = t.gameObject.activeInHierarchy ? t.gameObject.GetComponent<T>() : default(T);
+                if (found != null) return found;
+            }
+            return default(T);
+        }
+
+        /// <summary>The active objects of the loaded scene with that tag.</summary>
+        public static GameObject[] FindGameObjectsWithTag(string tag) {
+            return Host.FindAll(go => go.tag == tag && go.activeInHierarchy).ToArray();
+        }
+
         /// <summary>The first active object of the loaded scene with that name.</summary>
         public static GameObject Find(string name) {
             return Host.Find(go => go.name == name && go.activeInHierarchy);
@@ -114,6 +129,19 @@ namespace UnityEngine {
             set { localRotation = _parent == null ? value : _parent.rotation.inverse * value; }
         }
 
+        public Vector3 forward {
+            get { return rotation * Vector3.forward; }
+        }
+
+        public Vector3 TransformDirection(Vector3 direction) {
+            return rotation * direction;
+        }
+
+        /// <summary>Moves by the translation in the transform's own axes.</summary>
+        public void Translate(Vector3 translation) {
+            position = position + rotation * translation;
+        }
+
         internal Vector3 lossyScale {
             get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); }
         }
@@ -131,10 +159,16 @@ namespace UnityEngine {
             return _children[index];
         }
 
-        public void SetParent(Transform newParent) {
+        /// <summary>The object keeps its place in the world unless told otherwise.</summary>
+        public void SetParent(Transform newParent, bool worldPositionStays = true) {
+            Vector3 worldPosition = position;
+            Quaternion worldRotation = rotation;
             if ((object)_parent != null) _parent._children.Remove(this);
             _parent = newParent;
             if ((object)newParent != null) newParent._children.Add(this);
+            if (!worldPositionStays) return;
+            position = worldPosition;
+            rotation = worldRotation;
         }
     }
 }

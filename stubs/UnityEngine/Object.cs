@@ -2,6 +2,7 @@
 // MonoBehaviour and its coroutines, ScriptableObject). Nothing is rendered; the script messages (Awake, OnEnable,
 // Start, Update, OnDisable, OnDestroy, ...) are called by name by the Host's frame loop.
 using System.Collections;
+using System.Collections.Generic;
 
 namespace UnityEngine {
     public class Object {
@@ -34,6 +35,17 @@ namespace UnityEngine {
 
         public override int GetHashCode() {
             return base.GetHashCode();
+        }
+
+        /// <summary>The active components of that type in the loaded scene.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object {
+            List<T> found = new List<T>();
+            foreach (GameObject go in Host.FindAll(o => o.activeInHierarchy)) {
+                foreach (Component c in go._components) {
+                    if (c is T t && c) found.Add(t);
+                }
+            }
+            return found.ToArray();
         }
 
         public static void Destroy(Object obj) {
@@ -75,6 +87,14 @@ namespace UnityEngine {
 
         public T GetComponent<T>() {
             return _gameObject.GetComponent<T>();
+        }
+
+        public T GetComponentInChildren<T>() {
+            return _gameObject.GetComponentInChildren<T>();
+        }
+
+        public T GetComponentInParent<T>() {
+            return _gameObject.GetComponentInParent<T>();
         }
     }
 

@@ -28,6 +28,12 @@ namespace UnityEngine {
             return new Quaternion(ax * s, ay * s, az * s, (float)Math.Cos(half));
         }
 
+        /// <summary>Degrees of the rotation between the two.</summary>
+        public static float Angle(Quaternion a, Quaternion b) {
+            float dot = Math.Min(Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w), 1f);
+            return (float)(Math.Acos(dot) * 2.0 * 180.0 / Math.PI);
+        }
+
         internal Quaternion inverse {
             get { return new Quaternion(-x, -y, -z, w); }
         }

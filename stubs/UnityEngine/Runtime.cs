@@ -7,7 +7,9 @@ using System.Text;
 
 namespace UnityEngine {
     public enum KeyCode {
-        Escape = 27
+        Backspace = 8,
+        Escape = 27,
+        Space = 32
     }
 
     public enum ThreadPriority {
@@ -67,6 +69,8 @@ namespace UnityEngine {
     }
 
     public static class Input {
+        public static Vector3 acceleration { get; internal set; }
+
         public static bool GetKeyDown(KeyCode key) {
             return Host.KeysDown.Contains(key);
         }
@@ -83,6 +87,24 @@ namespace UnityEngine {
     }
 
     public static class Mathf {
+        public const float Deg2Rad = 0.017453292f;
+
+        public static float Abs(float f) {
+            return Math.Abs(f);
+        }
+
+        public static float Sin(float f) {
+            return (float)Math.Sin(f);
+        }
+
+        public static float Lerp(float a, float b, float t) {
+            return a + (b - a) * Clamp01(t);
+        }
+
+        public static float Clamp(float value, float min, float max) {
+            return Math.Clamp(value, min, max);
+        }
+
         public static int RoundToInt(float f) {
             return (int)Math.Round(f);
         }
@@ -110,6 +132,11 @@ namespace UnityEngine {
 
         public static void InitState(int seed) {
             _random = new System.Random(seed);
+        }
+
+        /// <summary>0 to 1.</summary>
+        public static float value {
+            get { return (float)_random.NextDouble(); }
         }
 
         /// <summary>The maximum is excluded.</summary>

@@ -15,9 +15,29 @@ namespace UnityEngine {
 
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+        public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
+        public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
+        public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
+        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
+        public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
+
+        public Vector3 normalized {
+            get {
+                float m = magnitude;
+                return m > 1e-5f ? this * (1f / m) : zero;
+            }
+        }
+
+        /// <summary>Degrees between the two directions.</summary>
+        public static float Angle(Vector3 from, Vector3 to) {
+            float d = from.magnitude * to.magnitude;
+            if (d < 1e-10f) return 0f;
+            double cos = Math.Clamp((from.x * to.x + from.y * to.y + from.z * to.z) / d, -1f, 1f);
+            return (float)(Math.Acos(cos) * 180.0 / Math.PI);
+        }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) {
             t = Math.Clamp(t, 0f, 1f);
