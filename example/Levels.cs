@@ -42,7 +42,8 @@ public static class Levels {
 
     /// <summary>
     /// The open world: cells 0 to 5 in a row (X), each with a road of three waypoints 30 m apart
-    /// along z; bus stops at the middle waypoint of cells 2 and 4, reached from their lower side.
+    /// along z; bus stops and taxi stands at the middle waypoint of cells 2 and 4, reached from
+    /// their lower side.
     /// </summary>
     public static BusGameManager OpenWorld() {
         BusGameManager bgm = Common();
@@ -60,8 +61,10 @@ public static class Levels {
         }
         for (int c = 2; c < 6; c += 2) {
             BusStopTriggerArea stop = Stop(iw.Cells[c].gameObject, "Stop" + c, new Vector3(4f, 0f, (c * 3 + 1) * 30f - 5f), Road[c * 3 + 1]);
+            TaxiStopArea stand = Stand(iw.Cells[c].gameObject, "Stand" + c, new Vector3(-4f, 0f, (c * 3 + 1) * 30f + 5f));
             iw.Cells[c].Destinations = new IWDestination[] {
-                new IWDestination { Type = IWDestinationType.IWDestination1, Asset = stop, Waypoint = stop.Waypoint, AccessFrom = 0 }
+                new IWDestination { Type = IWDestinationType.IWDestination1, Asset = stop, Waypoint = stop.Waypoint, AccessFrom = 0 },
+                new IWDestination { Type = IWDestinationType.IWDestination2, Asset = stand, Waypoint = stop.Waypoint, AccessFrom = 0 }
             };
         }
         iw.gameObject.AddComponent<IWPlayer>().Cell = iw.Cells[0];
@@ -93,8 +96,8 @@ public static class Levels {
         bgm.DriverCamera = new GameObject("DriverCamera");
         bgm.Character = new GameObject("Driver");
         bgm.SpawnPoints = new Transform[] { new GameObject("Spawn").transform };
-        bgm.Passengers = new GameObject[] { PassengerPrefab() };
-        bgm.VehiclePrefabs = new PTSInputManager[] { BusPrefab() };
+        bgm.Passengers = new GameObject[] { PassengerPrefab(false) };
+        bgm.VehiclePrefabs = new PTSInputManager[] { BusPrefab(), TaxiPrefab() };
         bgm.PlayerInput = Hud();
         Manager = bgm;
         return bgm;
@@ -142,16 +145,29 @@ public static class Levels {
         return stop;
     }
 
+    /// <summary>A taxi stand: its customer appears at the spawn point, a place to walk to.</summary>
+    static TaxiStopArea Stand(GameObject parent, string name, Vector3 position) {
+        TaxiStopArea stand = Child(parent, name).AddComponent<TaxiStopArea>();
+        stand.transform.position = position;
+        stand.gameObject.AddComponent<Collider>();
+        stand.Effect = Child(stand.gameObject, "Effect");
+        stand.SpawnPoint = Add<NPCMovementTarget>(stand, "SpawnPoint").transform;
+        stand.SpawnPoint.localPosition = new Vector3(-1f, 0f, 0f);
+        stand.Passengers = new GameObject[] { PassengerPrefab(true) };
+        return stand;
+    }
+
     static GameObject Marker(string name) {
         GameObject marker = new GameObject(name);
         Host.MakeAsset(marker);
         return marker;
     }
 
-    /// <summary>A person that walks, falls as a ragdoll, is recorded, and holds on with both hands.</summary>
-    static GameObject PassengerPrefab() {
-        GameObject p = new GameObject("Passenger");
-        NPCMovement npc = p.AddComponent<NPCMovement>();
+    /// <summary>A person that walks, falls as a ragdoll, is recorded, and holds on with both hands; a taxi customer also looks at its taxi.</summary>
+    static GameObject PassengerPrefab(bool customer) {
+        GameObject p = new GameObject(customer ? "Customer" : "Passenger");
+        NPCMovement npc = customer ? p.AddComponent<NPCTaxiMovement>() : p.AddComponent<NPCMovement>();
+        if (customer) p.AddComponent<NPCCharacterLookAt>();
         npc.Animator = p.AddComponent<Animator>();
         p.AddComponent<CharacterController>().enabled = false;
         npc.HitTrigger = Child(p, "HitTrigger").AddComponent<Collider>();
@@ -175,12 +191,12 @@ public static class Levels {
     }
 
     /// <summary>
-    /// The city bus: front and rear doors (right side) leading in to the aisle and out to an exit
-    /// each, three seats and a standing place, a chase and a driver's view, two stop views, two
-    /// replay cameras and a hit camera, displays, direction lights and its trigger.
+    /// What every vehicle has: drivetrain, wheels, direction lights, a chase and a driver's view,
+    /// two replay cameras and a hit camera (following what it is given), camera tween places, the
+    /// direction and finish markers, its front door and its trigger.
     /// </summary>
-    static BusInputManager BusPrefab() {
-        GameObject go = new GameObject("Bus");
+    static T Vehicle<T>(string name) where T : BusInputManager {
+        GameObject go = new GameObject(name);
         go.AddComponent<Rigidbody>();
         go.AddComponent<Drivetrain>();
         go.AddComponent<CarDynamics>();
@@ -190,28 +206,43 @@ public static class Levels {
         TurnSignals signals = go.AddComponent<TurnSignals>();
         signals.LeftLights = new GameObject[] { Child(go, "LeftLight") };
         signals.RightLights = new GameObject[] { Child(go, "RightLight") };
-        LCDHelper lcd = go.AddComponent<LCDHelper>();
+
+        T vehicle = go.AddComponent<T>();
+        vehicle.MainCamera = Add<Camera>(vehicle, "MainCamera");
+        vehicle.MainCamera.gameObject.AddComponent<TweenTransform>().enabled = false;
+        vehicle.MainCamera.GetComponent<TweenTransform>().duration = 0.5f;
+        vehicle.HitCameras = new Camera[] { Add<Camera>(vehicle, "HitCamera") };
+        vehicle.HitCameras[0].gameObject.AddComponent<CameraSmoothFollow>().enabled = false;
+        vehicle.HitCameras[0].gameObject.SetActive(false);
+        vehicle.ReplayCameras = new Camera[] { Add<Camera>(vehicle, "Replay0"), Add<Camera>(vehicle, "Replay1") };
+        foreach (Camera c in vehicle.ReplayCameras) c.gameObject.SetActive(false);
+        vehicle.CameraPositions = new Transform[] { Part<Transform>(vehicle, "ChaseView", 0f, -10f), Part<Transform>(vehicle, "DriverView", -1f, 1f) };
+        vehicle.FirstPersonCameras = new bool[] { false, true };
+        vehicle.FirstPersonObjects = new GameObject[] { Child(go, "Cockpit") };
+        vehicle.StopCameras = new Transform[] { Part<Transform>(vehicle, "StopView0", 8f, 0f), Part<Transform>(vehicle, "StopView1", 8f, 8f) };
+        vehicle.ToCameraPos = Part<Transform>(vehicle, "ToCamera", 6f, 0f);
+        vehicle.FromCameraPos = Child(go, "FromCamera").transform;
+        vehicle.DirectionPrefabs = new GameObject[] { Marker("ArrowLeft"), Marker("ArrowRight"), Marker("ArrowStraight") };
+        vehicle.FinishPrefab = Marker("Finish");
+        vehicle.DoorsAnimator = Add<Animator>(vehicle, "FrontDoorLeaf");
+        vehicle.AdditionalDoors = new Animator[0];
+        vehicle.BodyParts = new string[] { "Hips", "Spine" };
+        vehicle.InteriorLights = new Light[] { Add<Light>(vehicle, "InteriorLight") };
+        vehicle.ExtraLeaveTargets = new Transform[0];
+        Add<Collider>(vehicle, "Trigger").gameObject.AddComponent<BusTrigger>();
+        Host.MakeAsset(go);
+        return vehicle;
+    }
+
+    /// <summary>
+    /// The city bus: front and rear doors (right side) leading in to the aisle and out to an exit
+    /// each, three seats and a standing place, displays, sounds and interior colliders.
+    /// </summary>
+    static BusInputManager BusPrefab() {
+        BusInputManager bus = Vehicle<BusInputManager>("Bus");
+        LCDHelper lcd = bus.gameObject.AddComponent<LCDHelper>();
         lcd.Long = new LCDText[] { Add<LCDText>(lcd, "FrontDisplay") };
         lcd.Short = new LCDText[] { Add<LCDText>(lcd, "NumberDisplay") };
-
-        BusInputManager bus = go.AddComponent<BusInputManager>();
-        bus.MainCamera = Add<Camera>(bus, "MainCamera");
-        bus.MainCamera.gameObject.AddComponent<TweenTransform>().enabled = false;
-        bus.MainCamera.GetComponent<TweenTransform>().duration = 0.5f;
-        bus.HitCameras = new Camera[] { Add<Camera>(bus, "HitCamera") };
-        bus.HitCameras[0].gameObject.AddComponent<CameraSmoothFollow>().enabled = false;
-        bus.HitCameras[0].gameObject.SetActive(false);
-        bus.ReplayCameras = new Camera[] { Add<Camera>(bus, "Replay0"), Add<Camera>(bus, "Replay1") };
-        foreach (Camera c in bus.ReplayCameras) c.gameObject.SetActive(false);
-        bus.CameraPositions = new Transform[] { Part<Transform>(bus, "ChaseView", 0f, -10f), Part<Transform>(bus, "DriverView", -1f, 5f) };
-        bus.FirstPersonCameras = new bool[] { false, true };
-        bus.FirstPersonObjects = new GameObject[] { Child(go, "Cockpit") };
-        bus.StopCameras = new Transform[] { Part<Transform>(bus, "StopView0", 8f, 0f), Part<Transform>(bus, "StopView1", 8f, 8f) };
-        bus.ToCameraPos = Child(go, "ToCamera").transform;
-        bus.FromCameraPos = Child(go, "FromCamera").transform;
-        bus.DirectionPrefabs = new GameObject[] { Marker("ArrowLeft"), Marker("ArrowRight"), Marker("ArrowStraight") };
-        bus.FinishPrefab = Marker("Finish");
-
         bus.FinalTargets = new NPCMovementTarget[4];
         for (int i = 0; i < 4; i++) {
             BusFinalTarget seat = Part<BusFinalTarget>(bus, "Seat" + i, i < 3 ? -0.8f : 0.5f, 3f - 2f * i);
@@ -227,18 +258,43 @@ public static class Levels {
             bus.BusDoorAreas[i].NextTargets = new NPCMovementTarget[] { aisle };
             Part<NPCMovementTarget>(bus.LeaveTargets[i], "Out", 1f, 0f).ChangeParent = true;
         }
-        bus.ExtraLeaveTargets = new Transform[0];
-        bus.DoorsAnimator = Add<Animator>(bus, "FrontDoorLeaf");
         bus.AdditionalDoors = new Animator[] { Add<Animator>(bus, "RearDoorLeaf") };
-        bus.BodyParts = new string[] { "Hips", "Spine" };
-        bus.InteriorLights = new Light[] { Add<Light>(bus, "InteriorLight") };
         bus.DoorsAudio = Add<AudioSource>(bus, "DoorsSound");
         bus.HornAudio = Add<AudioSource>(bus, "Horn");
         bus.RequestStop = Add<AudioSource>(bus, "StopRequest");
         bus.InteriorCollider = Add<Collider>(bus, "Interior");
         bus.EntryCollider = Add<Collider>(bus, "Entry");
-        Add<Collider>(bus, "Trigger").gameObject.AddComponent<BusTrigger>();
-        Host.MakeAsset(go);
         return bus;
+    }
+
+    /// <summary>
+    /// The old taxi: a customer gets in on either side (the entry, then on to the back seat) and
+    /// out through the nearer side's exit.
+    /// </summary>
+    static TaxiInputManager TaxiPrefab() {
+        TaxiInputManager taxi = Vehicle<TaxiInputManager>("Taxi");
+        taxi.BodyParts = new string[] { "Hips" };
+        BusFinalTarget seat = Part<BusFinalTarget>(taxi, "BackSeat", 0f, -1f);
+        seat.Sit = true;
+        taxi.FinalTargets = new NPCMovementTarget[2];
+        for (int i = 0; i < 2; i++) {
+            NPCMovementTarget entry = Part<NPCMovementTarget>(taxi, i == 0 ? "LeftEntry" : "RightEntry", i == 0 ? -1.5f : 1.5f, -1f);
+            entry.ChangeParent = true;
+            entry.NextTargets = new NPCMovementTarget[] { Part<TaxiPathTarget>(taxi, entry.name + "Step", i == 0 ? -0.5f : 0.5f, -1f) };
+            entry.NextTargets[0].NextTargets = new NPCMovementTarget[] { seat };
+            taxi.FinalTargets[i] = entry;
+        }
+        taxi.TaxiEntryTarget = taxi.FinalTargets[0];
+        taxi.LeaveTargets = new Transform[] { Child(taxi.gameObject, "Exits").transform };
+        TaxiLeaveTarget seatOut = Part<TaxiLeaveTarget>(taxi, "SeatOut", 0f, -1f);
+        seatOut.Taxi = taxi;
+        seatOut.NextTargets = new NPCMovementTarget[2];
+        for (int i = 0; i < 2; i++) {
+            TaxiLeaveTarget exit = Part<TaxiLeaveTarget>(taxi.LeaveTargets[0], i == 0 ? "LeftExit" : "RightExit", i == 0 ? -1.5f : 1.5f, -1f);
+            exit.Taxi = taxi;
+            seatOut.NextTargets[i] = exit;
+        }
+        taxi.TaxiExitTarget = seatOut;
+        return taxi;
     }
 }

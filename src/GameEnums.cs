@@ -26,3 +26,8 @@ public enum IWDestinationType {
     IWDestination1,
     IWDestination2
 }
+
+// Layer numbers of the scenes.
+public enum Layer {
+    NPCIgnoreRaycast = 2  // people that rays pass through
+}

@@ -26,9 +26,13 @@ public class NPCMovement : MonoBehaviour {
         get { return _last; }
     }
 
+    /// <summary>A person given somewhere to go is out and walking.</summary>
     public void SetTarget(NPCMovementTarget target) {
         _target = target;
-        if (target != null) _last = target;
+        if (target != null) {
+            _last = target;
+            gameObject.SetActive(true);
+        }
         GetComponent<CharacterController>().enabled = target != null;
         SetAnimatorVariable("Walk", target != null);
     }
