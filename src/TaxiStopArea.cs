@@ -25,7 +25,6 @@ public class TaxiStopArea : MonoBehaviour {
         // Repeated calls do nothing until Reset or OnDisable clears the flag.
         if(_initialized)
             return;
-        _initialized = true;
 
         _pickup = pickup;
         Effect.SetActive(true);
