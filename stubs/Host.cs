@@ -125,9 +125,7 @@ public static class Host {
 
     /// <summary>Starts over: no objects, scenes, timers or keys; the clock, screen and device back to their defaults.</summary>
     public static void Reset() {
-        foreach (GameObject go in _objects.ToArray()) {
-            if ((object)go.transform.parent == null) DestroyNow(go);
-        }
+        DestroyScene();
         _objects.Clear();
         _builders.Clear();
         _destroyQueue.Clear();
@@ -191,7 +189,6 @@ public static class Host {
             if (_loading.progress >= 1f) {
                 AsyncOperation done = _loading;
                 _loading = null;
-                done.isDone = true;
                 SwitchScene(done._scene);
             }
         }
@@ -270,10 +267,15 @@ public static class Host {
         return _loading;
     }
 
-    static void SwitchScene(string name) {
+    /// <summary>Every object of the loaded scene goes, each tree from its root.</summary>
+    static void DestroyScene() {
         foreach (GameObject go in _objects.ToArray()) {
             if ((object)go.transform.parent == null) DestroyNow(go);
         }
+    }
+
+    static void SwitchScene(string name) {
+        DestroyScene();
         Scene = name;
         int first = _objects.Count;
         Action builder;

@@ -23,10 +23,7 @@ public class CarSelectionTests {
     }
 
     void Reshow() {
-        _scene.Show(_scene.Sheet<MissionsSheet>());
-        _scene.Show(_cars);
-        _scene.StepUntil(() => true);
-        _scene.Seen.Clear();
+        _scene.Reopen(_cars, _scene.Sheet<MissionsSheet>());
     }
 
     [Fact]

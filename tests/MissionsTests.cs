@@ -15,8 +15,7 @@ public class MissionsTests {
         _local = LocalPlayer.Instance();
         _bus = Scenes.GameData.GetVehicle(0);
         _scene.Show(_sheet);
-        _scene.StepUntil(() => true);
-        _scene.Seen.Clear();
+        _scene.Settle();
     }
 
     List<Transform> Levels() {
@@ -29,10 +28,7 @@ public class MissionsTests {
 
     /// <summary>The sheet is shown again, filled in from the current progress.</summary>
     void Reopen() {
-        _scene.Show(_scene.Sheet<OptionsSheet>());
-        _scene.Show(_sheet);
-        _scene.StepUntil(() => true);
-        _scene.Seen.Clear();
+        _scene.Reopen(_sheet, _scene.Sheet<OptionsSheet>());
     }
 
     [Fact]

@@ -70,14 +70,26 @@ public class MenuScene {
         Menu.API.ServerURL = serverUrl;
         Menu.API.SerialOffset = offset;
         Host.Run(0.5f);
-        StepUntil(() => true);
-        Seen.Clear();
+        Settle();
     }
 
     /// <summary>The sheet fades in and takes input.</summary>
     public void Show(MenuSheet sheet) {
         Menu.Manager.ActivateSheet(sheet);
         Host.Run(0.6f);
+    }
+
+    /// <summary>The sheet is shown again, after another, filled in anew; the messages of filling it in are gone.</summary>
+    public void Reopen(MenuSheet sheet, MenuSheet other) {
+        Show(other);
+        Show(sheet);
+        Settle();
+    }
+
+    /// <summary>Every message has been shown, and none is noted.</summary>
+    public void Settle() {
+        StepUntil(() => true);
+        Seen.Clear();
     }
 
     public T Sheet<T>() where T : MenuSheet {

@@ -108,7 +108,7 @@ namespace UnityEngine {
         }
 
         public static AsyncOperation UnloadUnusedAssets() {
-            return new AsyncOperation { progress = 1f, isDone = true };
+            return new AsyncOperation { progress = 1f };
         }
     }
 }

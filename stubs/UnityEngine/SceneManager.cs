@@ -5,7 +5,6 @@ namespace UnityEngine {
         internal string _scene;
 
         public float progress { get; internal set; }
-        public bool isDone { get; internal set; }
     }
 }
 
