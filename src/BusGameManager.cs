@@ -98,7 +98,7 @@ public class BusGameManager : GameManager {
         Local.Save(GameData);
 
         Notification.Add((success ? "Mission completed! +" : "Mission failed! +") + xp + " XP", true);
-        vp_Timer.In(3f, delegate() {
+        vp_Timer.In(Notification.TimeLeft, delegate() {
             PTSGlobals.NextLevelName = "Menu";
             SceneManager.LoadScene("LevelLoader");
         });

@@ -9,19 +9,21 @@ public class SSNotification : MonoBehaviour {
     public float ShowTime = 3f;
 
     List<string> _queue = new List<string>();
+    int _nowCount;
     bool _showing;
     float _hideAt;
 
-    /// <summary>A message shown now replaces the one on the label; the others wait their turn.</summary>
+    /// <summary>A message shown now goes ahead of the queued ones (after earlier ones shown now): at once
+    /// when the label is free, else right after the shown message, which keeps its time.</summary>
     public void Add(string message, bool now = false) {
-        if (now) {
-            _queue.Insert(0, message);
-            if (_showing) CancelActiveMessage(true);
-        }
-        else {
-            _queue.Add(message);
-        }
+        if (now) _queue.Insert(_nowCount++, message);
+        else _queue.Add(message);
         if (!_showing) ShowNext();
+    }
+
+    /// <summary>Seconds until the messages waiting now have all been shown.</summary>
+    public float TimeLeft {
+        get { return (_showing ? _hideAt - Time.time : 0f) + _queue.Count * ShowTime; }
     }
 
     /// <summary>Drops the shown message; the next one follows. Nothing fades here, so a cancel is always immediate.</summary>
@@ -45,6 +47,7 @@ public class SSNotification : MonoBehaviour {
         }
         Label.text = _queue[0];
         _queue.RemoveAt(0);
+        if (_nowCount > 0) _nowCount--;
         _showing = true;
         _hideAt = Time.time + ShowTime;
     }

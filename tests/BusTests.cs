@@ -81,11 +81,12 @@ public class BusTests {
         level.ServeStop(Levels.Manager.BusStops[1]);
         level.Depart();
         level.Pass(8, 9);
-        level.Run(4f);
+        level.Run(8.1f);
 
         Assert.Equal(new List<string> {
             "你必须在红灯前停下来!", "公共汽车站到了，请停车，停车时打开车门！", "3 乘客进入", "你可以开始开车了!",
-            "公共汽车站到了，请停车，停车时打开车门！", "1 乘客进入, 1 乘客离开", "你可以开始开车了!", "Mission completed! +18 XP"
+            "公共汽车站到了，请停车，停车时打开车门！", "1 乘客进入, 1 乘客离开", "你可以开始开车了!", "路线完成，乘客们 4",
+            "Mission completed! +18 XP"
         }, level.Seen);
         Assert.Equal(4, level.Local.ActiveProfile.GetNextStats().BusPassengers);
         Assert.Equal("Menu", Host.Scene);
@@ -219,7 +220,7 @@ public class BusTests {
         Assert.False(last.Reset);
         Assert.NotNull(GameObject.Find("Finish"));
         level.Pass(13, 14, 15);
-        level.Run(0.1f);
+        level.Run(3.1f);
         Assert.StartsWith("Mission completed!", level.Message);
     }
 

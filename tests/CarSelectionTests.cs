@@ -115,6 +115,7 @@ public class CarSelectionTests {
         _cars.LongLCD.value = "route ä";
         _cars.OnEditDisplayCompleted();
         Assert.StartsWith("无效的字符 'Ä'", _scene.Menu.Manager.Notification.Label.text);
+        Host.Run(3.1f);
         _cars.LongLCD.value = "route 5";
         _cars.ShortLCD.value = "1234";
         _cars.OnEditDisplayCompleted();

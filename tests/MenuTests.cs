@@ -92,7 +92,12 @@ public class MenuTests {
         n.Add("three");
         n.Add("four");
         n.Add("now", true);
+        n.Add("next", true);
+        Assert.Equal("three", n.Label.text);
+        Host.Run(3.1f);
         Assert.Equal("now", n.Label.text);
+        n.CancelActiveMessage(true);
+        Assert.Equal("next", n.Label.text);
         n.CancelActiveMessage(true);
         Assert.Equal("four", n.Label.text);
     }

@@ -40,6 +40,7 @@ public class PhotosAndOffersTests {
         LocalPlayer local = LocalPlayer.Instance();
         scene.Show(scene.Sheet<PhotosSheet>());
         Assert.Equal("没有照片", scene.Menu.Manager.Notification.Label.text);
+        Host.Run(3f);
 
         AdOfferSheet offer = scene.Sheet<AdOfferSheet>();
         scene.Show(offer);

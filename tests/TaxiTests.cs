@@ -52,7 +52,8 @@ public class TaxiTests {
         Assert.Equal(Stand(4).SpawnPoint.position, _customer.transform.position);
         Doors(Stand(4), 2f, 4f);
         Assert.Equal(new System.Collections.Generic.List<string> {
-            "You are going too fast!", "You are too far!", "Please wait! Passengers are still moving!", "Doors are closed, you can start driving!"
+            "You are going too fast!", "You are too far!", "Please wait! Passengers are still moving!", "Doors are closed, you can start driving!",
+            "Mission completed! +24 XP"
         }, _level.Seen);
         Assert.Equal("Menu", Host.Scene);
         Assert.Equal(24, LocalPlayer.Instance().XP);
@@ -63,10 +64,11 @@ public class TaxiTests {
         Start(0);
         _level.Local.ActiveMission.ReachFinish = false;
         Host.Trigger(_level.Trigger, _customer.HitTrigger, true);
-        Assert.Equal("You knocked out your client", _level.Message);
         _level.Run(2.1f);
         Host.Tap(Levels.Manager.ReplayContinue);
         Assert.False(_customer.gameObject.activeSelf);
+        _level.Run(4.5f);
+        Assert.Contains("You knocked out your client", _level.Seen);
         Assert.StartsWith("Mission failed!", _level.Message);
     }
 
@@ -76,6 +78,7 @@ public class TaxiTests {
         Host.Trigger(_level.Trigger, _customer.HitTrigger, true);
         _level.Run(2.1f);
         Host.Tap(Levels.Manager.ReplayContinue);
+        _level.Run(4.5f);
         Assert.Equal("1 more passanger to serve", _level.Message);
     }
 
