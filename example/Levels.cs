@@ -41,16 +41,16 @@ public static class Levels {
     }
 
     /// <summary>
-    /// The open world: cells 0 to 5 in a row (X), each with a road of three waypoints 30 m apart
-    /// along z; bus stops and taxi stands at the middle waypoint of cells 2 and 4, reached from
-    /// their lower side.
+    /// The open world: cells 0 to 9 in a row (X), each with a road of three waypoints 30 m apart
+    /// along z; bus stops and taxi stands at the middle waypoint of cells 2, 4, 6 and 8, reached
+    /// from their lower side.
     /// </summary>
     public static BusGameManager OpenWorld() {
         BusGameManager bgm = Common();
         IWManager iw = new GameObject("IWManager").AddComponent<IWManager>();
-        iw.Cells = new IWCell[6];
-        Road = new TrafficWaypoint[18];
-        for (int c = 0; c < 6; c++) {
+        iw.Cells = new IWCell[10];
+        Road = new TrafficWaypoint[30];
+        for (int c = 0; c < 10; c++) {
             iw.Cells[c] = new GameObject("Cell" + c).AddComponent<IWCell>();
             iw.Cells[c].X = c;
             for (int w = 0; w < 3; w++) {
@@ -59,7 +59,7 @@ public static class Levels {
                 if (i > 0) Road[i - 1].Destinations = new TrafficWaypoint[] { Road[i] };
             }
         }
-        for (int c = 2; c < 6; c += 2) {
+        for (int c = 2; c < 10; c += 2) {
             BusStopTriggerArea stop = Stop(iw.Cells[c].gameObject, "Stop" + c, new Vector3(4f, 0f, (c * 3 + 1) * 30f - 5f), Road[c * 3 + 1]);
             TaxiStopArea stand = Stand(iw.Cells[c].gameObject, "Stand" + c, new Vector3(-4f, 0f, (c * 3 + 1) * 30f + 5f));
             iw.Cells[c].Destinations = new IWDestination[] {
@@ -84,6 +84,7 @@ public static class Levels {
         menu.RouteDistance = Add<UILabel>(menu, "RouteDistance");
         menu.RouteDistance.gameObject.AddComponent<TweenScale>().enabled = false;
         menu.RequestStop = Child(menu.gameObject, "RequestStop");
+        menu.RequestStop.SetActive(false);
 
         bgm.ReplayGUI = new GameObject("ReplayGUI");
         bgm.ReplayContinue = Add<UIButton>(bgm.ReplayGUI.transform, "Continue");
@@ -91,6 +92,7 @@ public static class Levels {
         for (int i = 0; i < 2; i++) {
             bgm.ReplayCameras[i] = Add<UIToggle>(bgm.ReplayGUI.transform, "ReplayCamera" + i);
             bgm.ReplayCameras[i].gameObject.AddComponent<Tag>().IntValue = i;
+            bgm.ReplayCameras[i].group = 1;
         }
         bgm.ReplayGUI.SetActive(false);
         bgm.DriverCamera = new GameObject("DriverCamera");

@@ -362,9 +362,10 @@ public static class Scenes {
     }
 
     /// <summary>
-    /// Vehicles 0 (city bus, the first) and 1 (old taxi, 500 XP), each with levels 0 to 4 (level
-    /// 2: the training track) of 11 missions: 1 to 9 bus stops or taxi customers, then free drive
-    /// and a custom route; three paints, two upgrades, a streamed body.
+    /// Vehicles 0 (city bus, the first) and 1 (old taxi, 500 XP), each with five levels (level 2:
+    /// the bus's training track; the taxi's are 0, 1, 3, 4 and 5, all in the open world) of 11
+    /// missions: 1 to 4 bus stops or 1 to 2 taxi customers (no more than the open world holds),
+    /// then free drive and a custom route; three paints, two upgrades, a streamed body.
     /// </summary>
     static GameDataProperties CreateGameData() {
         GameObject root = new GameObject("GameData");
@@ -396,9 +397,10 @@ public static class Scenes {
         v.Levels = new LevelProperties[5];
         for (int i = 4; i >= 0; i--) {
             v.Levels[i] = Child(v.gameObject, "Level" + i).AddComponent<LevelProperties>();
-            v.Levels[i].LevelData = new LevelData { LevelID = i, Name = "Level " + (i + 1), Missions = new MissionData[11] };
+            int levelID = mode == GameMode.eTaxi && i >= 2 ? i + 1 : i;
+            v.Levels[i].LevelData = new LevelData { LevelID = levelID, Name = "Level " + (i + 1), Missions = new MissionData[11] };
             for (int m = 0; m < 11; m++) {
-                MissionData mission = new MissionData { Mode = m == 9 ? GameMode.eFreedrive : mode, MaxStops = m + 1, Custom = m == 10 };
+                MissionData mission = new MissionData { Mode = m == 9 ? GameMode.eFreedrive : mode, MaxStops = Math.Min(m + 1, mode == GameMode.eTaxi ? 2 : 4), Custom = m == 10 };
                 v.Levels[i].LevelData.Missions[m] = mission;
             }
             if (i < 4) v.Levels[i].UnlockLevel = v.Levels[i + 1];

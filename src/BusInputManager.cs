@@ -227,10 +227,10 @@ public class BusInputManager : PTSInputManager
             }
         }
 
-        // When only one door closes, boarders heading to any door may be redirected to door d with
-        // decreasing odds the farther that door is. For example, within 1.5 times the distance the
-        // chance is 1/2, within 2 times it is 1/3, and within 2.5 times it is 1/4. Door -1 skips
-        // this because of the d >= 0 check.
+        // When only one door opens, boarders heading to any door may be redirected to door d with
+        // decreasing odds the farther that door is. For example, within 1.5 times the distance to
+        // their door the chance is 1/2, within 2 times it is 1/3, and within 2.5 times it is 1/4.
+        // Door -1 skips this because of the d >= 0 check.
         if (!open && _inStation && BusDoorAreas.Length > d && d >= 0)
         {
             List<NPCMovement> rearrangepass = new List<NPCMovement>();
@@ -249,15 +249,15 @@ public class BusInputManager : PTSInputManager
             {
                 float lastTargetDist = (npc.Transf.position - npc.LastTarget.transform.position).magnitude;
                 float distance = ( npc.Transf.position - doorTarget.transform.position).magnitude;
-                if (lastTargetDist < distance * 1.5f && UnityEngine.Random.Range(0, 2) == 0)
+                if (distance < lastTargetDist * 1.5f && UnityEngine.Random.Range(0, 2) == 0)
                 {
                     npc.SetTarget(doorTarget);
                 }
-                else if (lastTargetDist < distance * 2.0f && UnityEngine.Random.Range(0, 3) == 0)
+                else if (distance < lastTargetDist * 2.0f && UnityEngine.Random.Range(0, 3) == 0)
                 {
                     npc.SetTarget(doorTarget);
                 }
-                else if (lastTargetDist < distance * 2.5f && UnityEngine.Random.Range(0, 4) == 0)
+                else if (distance < lastTargetDist * 2.5f && UnityEngine.Random.Range(0, 4) == 0)
                 {
                     npc.SetTarget(doorTarget);
                 }
@@ -2404,6 +2404,7 @@ public class BusInputManager : PTSInputManager
             {
                 trigger.RemovePassenger(npc);
                 trigger.AddKnockedPassenger(npc);
+                _newpassengers.Remove(npc);
             }
         }
     }

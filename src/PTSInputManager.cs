@@ -163,6 +163,7 @@ public class PTSInputManager : MonoBehaviour {
         foreach (Camera c in HitCameras) c.gameObject.SetActive(false);
         MainCamera.gameObject.SetActive(true);
         _replayGUI.SetActive(false);
+        foreach (SceneRecorder rec in _recorders) rec.ShowTime(float.MaxValue);  // where the person lies
         _recorders.Clear();
         _recording = false;
         _replay = false;

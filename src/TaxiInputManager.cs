@@ -106,11 +106,11 @@ public class TaxiInputManager : BusInputManager {
             float distance = (_transf.position - _taxiDestination.position).magnitude;
             if(distance <= 6.0f) {
                 _inStation = true;
-                // Inside the 6 m check this is just 6 minus the distance, so stopping 1.5 m away
-                // gives Lerp(3, 0, 0.75) = 0.75, cast to 0 points; only a distance of 0 gives the
-                // full 3.
+                // Inside the 6 m check this is just 6 minus the distance, so stopping at the
+                // passenger gives the full 3, and 1.5 m away gives Lerp(0, 3, 0.75) = 2.25, cast
+                // to 2 points.
                 float tscore = distance > 6.0f ? (distance - 6.0f) : (6.0f - distance);
-                UpdateScore((int)Mathf.Lerp(3.0f, 0.0f, tscore / 6.0f));
+                UpdateScore((int)Mathf.Lerp(0.0f, 3.0f, tscore / 6.0f));
 
                 TaxiStopArea tsa = _taxiDestination.GetComponentInParent<TaxiStopArea>();
                 if(tsa != null)

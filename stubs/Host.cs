@@ -302,8 +302,9 @@ public static class Host {
     }
 
     /// <summary>
-    /// Copies a whole object tree under the parent: each component field by field, references
-    /// into the copied tree pointed at the copies. The copies wake once all are in place.
+    /// Copies a whole object tree under the parent: each component field by field, with its own
+    /// arrays and collections, references into the copied tree pointed at the copies. The copies
+    /// wake once all are in place.
     /// </summary>
     internal static GameObject Clone(GameObject source, Transform parent) {
         Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -374,6 +375,17 @@ public static class Host {
         if (value is IList list && value.GetType().IsGenericType) {
             IList copy = (IList)Activator.CreateInstance(value.GetType());
             foreach (object item in list) copy.Add(CopyValue(item, map));
+            return copy;
+        }
+        if (value is IDictionary dict && value.GetType().IsGenericType) {
+            IDictionary copy = (IDictionary)Activator.CreateInstance(value.GetType());
+            foreach (DictionaryEntry entry in dict) copy.Add(CopyValue(entry.Key, map), CopyValue(entry.Value, map));
+            return copy;
+        }
+        if (value != null && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(HashSet<>)) {
+            object copy = Activator.CreateInstance(value.GetType());
+            MethodInfo add = value.GetType().GetMethod("Add");
+            foreach (object item in (IEnumerable)value) add.Invoke(copy, new[] { CopyValue(item, map) });
             return copy;
         }
         return value;

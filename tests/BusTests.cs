@@ -79,6 +79,9 @@ public class BusTests {
         level.Depart();
         level.Pass(6, 7);
         level.ServeStop(Levels.Manager.BusStops[1]);
+        foreach (NPCMovement p in level.Bus.gameObject.GetComponentsInChildren<NPCMovement>(false)) {
+            Assert.Equal(((BusFinalTarget)p.LastTarget).Sit, p.Animator.GetBool("Sit"));
+        }
         level.Depart();
         level.Pass(8, 9);
         level.Run(8.1f);
@@ -171,26 +174,50 @@ public class BusTests {
         Assert.Equal(3, level.Local.ActiveProfile.GetNextStats().CrashCount);
         Assert.Equal(before - 3, Score(level));
         Assert.True(passenger.GetComponent<RagdollHelper>().Ragdolled);
-        Vector3 seat = passenger.transform.position;
-        passenger.transform.position = seat + new Vector3(0f, 1f, 0f);
+        Transform hips = GameManager.FindChildTransform("Hips", passenger.transform);
+        Vector3 seat = hips.position;
+        level.Run(1f);
+        passenger.transform.position += new Vector3(0f, 1f, 0f);
 
-        level.Run(2.1f);
+        level.Run(1.1f);
         Assert.True(Levels.Manager.ReplayGUI.activeSelf);
+        level.Run(0.5f);
+        Vector3 early = hips.position;
+        level.Run(1f);
+        Assert.NotEqual(early, hips.position);
         Assert.True(level.Bus.ReplayCameras[0].gameObject.activeSelf);
         Assert.Null(passenger.RightHandIK.GetComponent<HingeJoint>().connectedBody);
         Host.Tap(Levels.Manager.ReplayCameras[1]);
         Assert.True(level.Bus.ReplayCameras[1].gameObject.activeSelf);
+        Assert.False(level.Bus.ReplayCameras[0].gameObject.activeSelf);
         Host.Tap(Levels.Manager.ReplayContinue);
         Assert.False(Levels.Manager.ReplayGUI.activeSelf);
-        Assert.Equal(seat, passenger.transform.position);
+        Assert.Equal(seat, hips.position);
         Assert.False(level.Bus.GetComponent<Rigidbody>().isKinematic);
         Assert.True(passenger.Animator.enabled);
     }
 
     [Fact]
-    public void HittingAWaitingPassengerKnocksItOutAndReplaysTheHit() {
+    public void OpeningTheRearDoorDrawsBoardersStandingByIt() {
         BusLevel level = new BusLevel("TrainingTrack", 2, 1);
+        level.Pass(0, 1, 2, 3, 4, 5);
         BusStopTriggerArea stop = Levels.Manager.BusStops[0];
+        level.Bus.transform.position = stop.transform.position - new Vector3(3f, 0f, 0f);
+        Host.Trigger(level.Trigger, stop.GetComponent<Collider>(), true);
+        TiltPlayerInput hud = (TiltPlayerInput)Levels.Manager.PlayerInput;
+        Host.Tap(hud.DoorButtons[1]);
+        level.Run(0.6f);
+        NPCMovementTarget rear = level.Bus.BusDoorAreas[1];
+        foreach (NPCMovement npc in stop.Passengers) npc.transform.position = rear.transform.position + new Vector3(0.5f, 0f, 0f);
+        Host.Tap(hud.DoorButtons[2]);
+        Assert.Contains(rear, stop.Passengers.ConvertAll(npc => npc.LastTarget));
+    }
+
+    [Fact]
+    public void HittingAChosenBoarderKnocksItOutReplaysTheHitAndLeavesItBehind() {
+        BusLevel level = new BusLevel("IW_World", 0, 1);
+        BusStopTriggerArea stop = Levels.Road[7].GetComponentInParent<IWCell>().GetComponentInChildren<BusStopTriggerArea>();
+        level.Pass(0, 1, 2, 3);
         NPCMovement waiting = stop.Passengers[0];
         Host.Trigger(level.Trigger, waiting.HitTrigger, true);
         Assert.Equal("哦不，你撞到行人了！", level.Message);
@@ -205,11 +232,17 @@ public class BusTests {
         Host.Tap(Levels.Manager.ReplayContinue);
         Assert.False(follow.enabled);
         Assert.False(level.Bus.HitCameras[0].gameObject.activeSelf);
+
+        level.Pass(4, 5, 6);
+        level.ServeStop(stop);
+        Assert.Contains("2 乘客进入", level.Seen);
+        Assert.Null(waiting.GetComponentInParent<BusInputManager>());
     }
 
     [Fact]
     public void OpenWorldRouteArmsItsStopsInTurnAndFinishesBeyondTheLast() {
         BusLevel level = new BusLevel("IW_World", 0, 1);
+        Assert.False(GameMenuHelper.Instance.RequestStop.activeSelf);
         BusStopTriggerArea first = Levels.Road[7].GetComponentInParent<IWCell>().GetComponentInChildren<BusStopTriggerArea>();
         BusStopTriggerArea last = Levels.Road[13].GetComponentInParent<IWCell>().GetComponentInChildren<BusStopTriggerArea>();
         level.Pass(0, 1, 2, 3);

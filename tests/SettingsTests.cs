@@ -66,7 +66,7 @@ public class SettingsTests {
         TestHost.NewRun(_dir);
         GameDataProperties gdp = TestHost.GameData();
         Assert.True(LocalPlayer.Instance().Load(gdp));
-        Assert.Equal(10, gdp.GetVehicle(1).Levels[2].MaxMission);  // 11 clamps to the last mission
+        Assert.Equal(10, gdp.GetVehicle(1).Levels[1].MaxMission);  // 11 clamps to the last mission
 
         AchievementManager.Instance.SetProgress("photo", true);
         options.OnResetArchievements();

@@ -53,10 +53,31 @@ public class TaxiTests {
         Doors(Stand(4), 2f, 4f);
         Assert.Equal(new System.Collections.Generic.List<string> {
             "You are going too fast!", "You are too far!", "Please wait! Passengers are still moving!", "Doors are closed, you can start driving!",
-            "Mission completed! +24 XP"
+            "Mission completed! +26 XP"
         }, _level.Seen);
         Assert.Equal("Menu", Host.Scene);
-        Assert.Equal(24, LocalPlayer.Instance().XP);
+        Assert.Equal(26, LocalPlayer.Instance().XP);
+    }
+
+    [Fact]
+    public void TwoCustomersAreServedInTurnEachDoorScoringBestAtThePassenger() {
+        Start(1);
+        Doors(Stand(2), 0f, 0.1f);
+        Assert.Equal(3 + 8, _taxi.Score);  // the door score at the passenger, and the pickup
+        Doors(Stand(2), 0f);
+        Doors(Stand(2), 0f);
+        _level.Pass(7, 8, 9, 10, 11, 12);
+        Doors(Stand(4), 0f);
+        Doors(Stand(4), 0f, 0.1f);
+        Assert.Equal("1 more passanger to serve", _level.Message);
+        _level.Pass(13, 14, 15, 16, 17, 18);
+        Doors(Stand(6), 0f, 0.2f);
+        Doors(Stand(6), 0f);
+        Doors(Stand(6), 0f);
+        _level.Pass(19, 20, 21, 22, 23, 24);
+        Doors(Stand(8), 0f);
+        Doors(Stand(8), 0f, 0.1f);
+        Assert.StartsWith("Mission completed!", _level.Message);
     }
 
     [Fact]
