@@ -87,6 +87,7 @@ public static class Scenes {
 
         input.PlayerInput = Toggles(input, "Input", 1, input.OnPlayerInputChanged, "重力感应", "方向盘", "按键");
         input.Gearbox = gearbox;
+        gearbox.Gearbox = Toggles(gearbox, "Gearbox", 5, gearbox.OnGearboxChanged, "自动挡", "手动挡");
 
         options.PrevSheet = missions;
         options.NextSheet = advOptions;

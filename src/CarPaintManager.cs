@@ -189,7 +189,7 @@ public class CarPaintManager : MonoBehaviour
 				// Turned 135 degrees for a three-quarter view.
 				CarObject.transform.localRotation = Quaternion.Euler(0f, 135f, 0f);
 				NGUITools.SetLayer(CarObject, _layer);
-                LCD = CarObject.GetComponentInChildren<LCDHelper>();
+                LCD = CarObject.GetComponentInChildren<LCDHelper>(true);
 
 				if (vp.MeshAssets != null && vp.MeshAssets.Length > 0)
 				{

@@ -276,11 +276,9 @@ public class LocalPlayer {
             rated = SSTools.GetDictInt("Traffic", load);
             Traffic = rated == 1 ? true : false;
         }
-        // The old Camera key is mapped, but DriveCam read next always overwrites it, with 0 when
-        // the key is absent.
         int cam = SSTools.GetDictInt("Camera", load);  // old version
         if(cam > 0) DriveCam = (cam == 2) ? 0 : 1;
-        DriveCam = SSTools.GetDictInt("DriveCam", load);
+        if(load.ContainsKey("DriveCam")) DriveCam = SSTools.GetDictInt("DriveCam", load);
         if(load.ContainsKey("Gearbox")) Gearbox = (GearboxType)SSTools.GetDictInt("Gearbox", load);
         else Gearbox = GearboxType.eNone;
         if(load.ContainsKey("SSensitivity")) SSensitivity = SSTools.GetDictFloat("SSensitivity", load);

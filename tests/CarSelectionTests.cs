@@ -134,6 +134,19 @@ public class CarSelectionTests {
     }
 
     [Fact]
+    public void BusScrolledOutAndBackShowsItsDisplays() {
+        _cars.CoC.CenterOn(Item(1));
+        _cars.CoC.CenterOn(Item(0));
+        LCDHelper lcd = _cars.CarPaintManagers[0].LCD;
+        Assert.Equal(_local.LCDShort, lcd.Short[0].Text);
+
+        Host.Tap(_cars.EditDisplayBtn);
+        _cars.LongLCD.value = "route 7";
+        _cars.OnEditDisplayCompleted();
+        Assert.Equal("ROUTE 7", lcd.Long[0].Text);
+    }
+
+    [Fact]
     public void ViewportCameraFollowsItsCornersAndHidesWithThem() {
         UIViewport viewport = _cars.gameObject.GetComponentsInChildren<UIViewport>(false)[0];
         Camera camera = viewport.GetComponent<Camera>();

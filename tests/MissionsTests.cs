@@ -133,4 +133,24 @@ public class MissionsTests {
         Assert.Equal("TrainingTrack", PTSGlobals.NextLevelName);
         Assert.Equal("LevelLoader", Host.Scene);
     }
+
+    [Fact]
+    public void PlayerWithNoGearboxChoosesOneOnTheWayIntoTheLevel() {
+        _local.XP = 10;
+        _local.Gearbox = GearboxType.eNone;
+        Host.Tap(Mission(0, 0));
+        _sheet.OnNextButton();
+        Host.Run(0.6f);
+        GearboxSheet gearbox = _scene.Sheet<GearboxSheet>();
+        Host.Tap(gearbox.Gearbox[1]);
+        Assert.Equal("手动挡", _scene.Menu.Manager.Notification.Label.text);
+
+        gearbox.OnNextButton();
+        Host.Run(1f);
+        Assert.Equal("IW_World", Host.Scene);
+        Assert.Equal((GearboxType)1, Object.FindObjectsOfType<BusGameManager>()[0].Local.Gearbox);
+        TestHost.NewRun(Application.persistentDataPath);
+        LocalPlayer.Instance().Load(TestHost.GameData());
+        Assert.Equal((GearboxType)1, LocalPlayer.Instance().Gearbox);
+    }
 }

@@ -196,4 +196,18 @@ public class SaveTests {
         Assert.True(LocalPlayer.Instance().Load(TestHost.GameData()));
         Assert.Equal(3, LocalPlayer.Instance().PhotoCount);
     }
+
+    [Fact]
+    public void OldSavesCameraKeyGivesTheDriveCamera() {
+        Dictionary<string, object> old = (Dictionary<string, object>)Json.Deserialize(LocalPlayer.Instance().GetSaveForServer(TestHost.GameData()));
+        old.Remove("DriveCam");
+        old["Camera"] = 1;
+        string save = Json.Serialize(old);
+        Dictionary<string, object> reply = new Dictionary<string, object> {
+            { "save", SSTools.GetBase64(Encoding.UTF8.GetBytes(save)) },
+            { "ss", LocalPlayer.GetSaveSerial(save, "SS", "salt") }
+        };
+        Assert.True(LocalPlayer.Instance().LoadServerSave(reply, TestHost.GameData(), "salt"));
+        Assert.Equal(1, LocalPlayer.Instance().DriveCam);
+    }
 }

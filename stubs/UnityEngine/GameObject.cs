@@ -62,10 +62,10 @@ namespace UnityEngine {
             return default(T);
         }
 
-        public T GetComponentInChildren<T>() {
-            T found = activeInHierarchy ? GetComponent<T>() : default(T);
+        public T GetComponentInChildren<T>(bool includeInactive = false) {
+            T found = includeInactive || activeInHierarchy ? GetComponent<T>() : default(T);
             for (int i = 0; found == null && i < _transform.childCount; i++) {
-                found = _transform.GetChild(i).gameObject.GetComponentInChildren<T>();
+                found = _transform.GetChild(i).gameObject.GetComponentInChildren<T>(includeInactive);
             }
             return found;
         }

@@ -89,8 +89,8 @@ namespace UnityEngine {
             return _gameObject.GetComponent<T>();
         }
 
-        public T GetComponentInChildren<T>() {
-            return _gameObject.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) {
+            return _gameObject.GetComponentInChildren<T>(includeInactive);
         }
 
         public T GetComponentInParent<T>() {
