@@ -25,10 +25,15 @@ public class TaxiTests {
         _level.Run(seconds);
     }
 
-    void PickUp() {
-        Doors(Stand(2), 2f, 0.2f);
-        Doors(Stand(2), 2f);
-        Doors(Stand(2), 2f);
+    void PickUp(int cell = 2, float distance = 2f) {
+        Doors(Stand(cell), distance, 0.2f);
+        Doors(Stand(cell), distance);
+        Doors(Stand(cell), distance);
+    }
+
+    void DropOff(int cell) {
+        Doors(Stand(cell), 0f);
+        Doors(Stand(cell), 0f, 0.1f);
     }
 
     [Fact]
@@ -67,16 +72,12 @@ public class TaxiTests {
         Doors(Stand(2), 0f);
         Doors(Stand(2), 0f);
         _level.Pass(7, 8, 9, 10, 11, 12);
-        Doors(Stand(4), 0f);
-        Doors(Stand(4), 0f, 0.1f);
+        DropOff(4);
         Assert.Equal("1 more passanger to serve", _level.Message);
         _level.Pass(13, 14, 15, 16, 17, 18);
-        Doors(Stand(6), 0f, 0.2f);
-        Doors(Stand(6), 0f);
-        Doors(Stand(6), 0f);
+        PickUp(6, 0f);
         _level.Pass(19, 20, 21, 22, 23, 24);
-        Doors(Stand(8), 0f);
-        Doors(Stand(8), 0f, 0.1f);
+        DropOff(8);
         Assert.StartsWith("Mission completed!", _level.Message);
     }
 
