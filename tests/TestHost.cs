@@ -12,6 +12,18 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public static class TestHost {
+    /// <summary>The game's statics as the program starts with them.</summary>
+    static readonly Dictionary<FieldInfo, object> Initial = new Dictionary<FieldInfo, object>();
+
+    static TestHost() {
+        Type[] statics = { typeof(PTSGlobals), typeof(LocalPlayer), typeof(AchievementManager), typeof(IAPManager), typeof(StaticInterop) };
+        foreach (Type t in statics) {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+                if (!f.IsLiteral && !f.IsInitOnly) Initial[f] = f.GetValue(null);
+            }
+        }
+    }
+
     /// <summary>A new run with an empty data folder; returns the folder.</summary>
     public static string Start() {
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -23,13 +35,7 @@ public static class TestHost {
     public static void NewRun(string dataPath) {
         Host.Reset();
         Host.SetPersistentDataPath(dataPath);
-        Type[] statics = { typeof(PTSGlobals), typeof(LocalPlayer), typeof(AchievementManager), typeof(IAPManager), typeof(StaticInterop) };
-        foreach (Type t in statics) {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            }
-            if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
-        }
+        foreach (KeyValuePair<FieldInfo, object> f in Initial) f.Key.SetValue(null, f.Value);
     }
 
     /// <summary>Vehicles 1 and 9, each with levels 0, 1, 2 of 11 missions (each unlocking the next) and two upgrades.</summary>
