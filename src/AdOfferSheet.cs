@@ -63,7 +63,7 @@ public class AdOfferSheet : MenuSheet
 	public void OnVideo()
 	{
 		if (!_sheetVisible) return;
-		VideoBtn.isEnabled = true;
+		VideoBtn.isEnabled = false;
 		_ado.ShowVideo(new SSTools.CallbackArg(OnVideoReward), delegate()
 		{
 			_manager.Notification.Add("Sorry no more offers, check back soon!", true);

@@ -40,9 +40,7 @@ public class AdvOptionsSheet : MenuSheet
 
     public void OnPrivacyPolicyButton()
     {
-		AndroidJavaObject javaObject = new AndroidJavaClass("com.kuaiyouxi.gamepad.sdk.shell.assist.SDKAssist");
-		object[] oj = new object[1] { "" };
-		javaObject.CallStatic("showVideoAd", oj);
+		Application.OpenURL(PTSGlobals.PRIVACY_URL);
     }
 
 }

@@ -1580,7 +1580,7 @@ public class BusInputManager : PTSInputManager
 
             if (_bgm.ReplayCameras.Length <= j)
             {
-                _bgm.ReplayCameras[j].gameObject.SetActive(false);
+                continue;
             }
             _bgm.ReplayCameras[j].gameObject.SetActive(true);
 

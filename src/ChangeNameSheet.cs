@@ -57,16 +57,15 @@ public class ChangeNameSheet : MenuSheet
         Dictionary<string, object> parameters = new Dictionary<string, object>();
         parameters.Add("uniqueid", pro.UniqueId);
         parameters.Add("description", SSTools.GetDeviceDescription());
-        // A profile with ID 0 sends only its unique id and device description, so name and
-        // password go only with an existing server id.
+        // The name and a password go with every save; the id only once the server has given one.
+        parameters.Add("name", pro.Name);
+        if (!string.IsNullOrEmpty(_pwdvalue))
+        {
+            parameters.Add("password", _pwdvalue);
+            parameters.Add("device", SystemInfo.deviceUniqueIdentifier);
+        }
         if (pro.ID != 0)
         {
-            parameters.Add("name", pro.Name);
-            if (!string.IsNullOrEmpty(_pwdvalue))
-            {
-                parameters.Add("password", _pwdvalue);
-                parameters.Add("device", SystemInfo.deviceUniqueIdentifier);
-            }
             parameters.Add("id", pro.ID);
         }
 

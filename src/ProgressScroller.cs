@@ -44,11 +44,11 @@ public class ProgressScroller : MonoBehaviour
 		// and at least 1.
 		int Steps = Mathf.RoundToInt(Duration/StepDuration);
 		_tws.duration = StepDuration;
-		_step = Mathf.Clamp(Mathf.CeilToInt((float)XPTotal/(float)Steps),1,int.MaxValue);
+		_step = Mathf.Clamp(Mathf.CeilToInt((float)Mathf.Abs(XPTotal)/(float)Steps),1,int.MaxValue);
 		// A negative total counts down with a negative step.
 		if(XPTotal<0) _step = -_step;
 		// Start
-		_current = XPBegin;
+		_current = 0;
 		_timer = vp_Timer.In(StepDuration, new vp_Timer.Callback(OnStepCompleted),
             Mathf.CeilToInt((float)XPTotal / (float)_step),
             StepDuration
@@ -60,9 +60,9 @@ public class ProgressScroller : MonoBehaviour
 		// Advance XP
 		_current += _step;
 		// Clamps the last step so the shown value never passes the target.
-		if(_current+XPBegin>XPEnd) _current = XPEnd-XPBegin;
+		if(_step<0 ? _current+XPBegin<XPEnd : _current+XPBegin>XPEnd) _current = XPEnd-XPBegin;
 		// Update UI
-		ActiveValue.text = (ShowSign?(_current<0 ? "-" : "+") : string.Empty) + _current.ToString();
+		ActiveValue.text = (ShowSign?(_current<0 ? string.Empty : "+") : string.Empty) + _current.ToString();
 		UpdateProgress();
 		_tws.ResetToBeginning();
 		_tws.PlayForward();
@@ -75,6 +75,7 @@ public class ProgressScroller : MonoBehaviour
 
 	public void Reset()
 	{
+		if(_timer) _timer.Cancel();
 		_current = 0;
 		XPBegin = 0;
 		XPEnd = 0;

@@ -489,14 +489,15 @@ public class TaxiInputManager : BusInputManager {
                     _notification.Add(n + " more " + ((n == 1) ? "passanger" : "passangers") + " to serve", true);
                 }
             }
-            else {
-                if(_iwIdx + 1 < _iwMax) {
-                    _iwIdx++;
-                    _iw.SetRouteTarget(_iwIdx);
-                }
-                _targetNPC = null;
-                _iwPickupTaxiStop.Reset();
+        }
+        else if(_hitTarget) {
+            _hitTarget = false;
+            if(_iwIdx + 1 < _iwMax) {
+                _iwIdx++;
+                _iw.SetRouteTarget(_iwIdx);
             }
+            _targetNPC = null;
+            _iwPickupTaxiStop.Reset();
         }
     }
 }

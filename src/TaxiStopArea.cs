@@ -25,6 +25,7 @@ public class TaxiStopArea : MonoBehaviour {
         // Repeated calls do nothing until Reset or OnDisable clears the flag.
         if(_initialized)
             return;
+        _initialized = true;
 
         _pickup = pickup;
         Effect.SetActive(true);

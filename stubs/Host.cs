@@ -39,6 +39,8 @@ public static class Host {
     public static string Scene { get; private set; }
     public static readonly List<string> LoadedScenes = new List<string>();
     public static bool QuitRequested { get; internal set; }
+    /// <summary>The last page the game opened in the device's browser.</summary>
+    public static string OpenedURL { get; internal set; }
     internal static HashSet<KeyCode> KeysDown { get; private set; } = new HashSet<KeyCode>();
 
     public static void RegisterScene(string name, Action builder) {
@@ -139,6 +141,7 @@ public static class Host {
         Scene = null;
         LoadedScenes.Clear();
         QuitRequested = false;
+        OpenedURL = null;
         SignedInUser = null;
         SignInSeconds = 1f;
         EchoLabels = false;

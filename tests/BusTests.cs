@@ -161,6 +161,8 @@ public class BusTests {
     [Fact]
     public void HardBrakeThrowsPassengersIntoAReplayUntilContinue() {
         BusLevel level = new BusLevel("TrainingTrack", 2, 1);
+        // A third replay camera, which has no toggle.
+        level.Bus.ReplayCameras = new[] { level.Bus.ReplayCameras[0], level.Bus.ReplayCameras[1], new GameObject("Replay2").AddComponent<Camera>() };
         level.Pass(0, 1, 2, 3, 4);
         level.ServeStop(Levels.Manager.BusStops[0]);
         level.Depart();

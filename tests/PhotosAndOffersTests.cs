@@ -51,6 +51,7 @@ public class PhotosAndOffersTests {
         Assert.True(offer.MoreBtn.isEnabled);
 
         Host.Tap(offer.VideoBtn);
+        Assert.False(offer.VideoBtn.isEnabled);
         Assert.Equal("+50 XP", scene.Menu.Manager.Notification.Label.text);
         Host.Run(2f);
         Assert.Equal(0, local.XP);

@@ -67,17 +67,18 @@ public class ProfileSyncTests : IDisposable {
 
         _local.XP = 42;
         _sheet.ProfileName.value = "Bob";
+        _sheet.Password.value = "secret";
         Host.Tap(_sheet.SaveBtn);
         Assert.False(_sheet.SaveBtn.isEnabled);
         _scene.StepUntil(() => _scene.Seen.Contains("连接服务!"));
         Assert.Contains("Success!", _scene.Seen);
         Assert.True(_sheet.SaveBtn.isEnabled);
         Assert.Equal(1, _local.ActiveProfile.ID);
-        Assert.Equal("Driver1", _local.ActiveProfile.Name);
+        Assert.Equal("Bob", _local.ActiveProfile.Name);
         Assert.True(_local.ActiveProfile.Saved);
 
-        // The upload is the one the server hands to whoever logs in with the profile's password.
-        SaveProfile("Bobby", "secret");
+        // The upload is the one the server hands to whoever logs in with the first save's password.
+        SaveProfile("Bobby");
         Assert.Equal("Bobby", _local.ActiveProfile.Name);
         IDictionary other = Post("/ptsauth/save/", "uniqueid", "");
         IDictionary login = Post("/ptsauth/save/", "id", other["id"].ToString(), "name", "Bobby", "password", "secret", "device", "d9");
@@ -95,7 +96,7 @@ public class ProfileSyncTests : IDisposable {
 
         SaveProfile("Carol");
         Assert.Contains("Sorry 'Carol' is taken!", _scene.Seen);
-        Assert.Equal("Driver" + own, _local.ActiveProfile.Name);
+        Assert.Equal("Bob", _local.ActiveProfile.Name);
 
         SaveProfile("Carol", "wrong");
         Assert.Contains("Profile not available!", _scene.Seen);

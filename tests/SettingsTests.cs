@@ -96,7 +96,7 @@ public class SettingsTests {
         Assert.Equal(0.5f, LoadedInNewRun().SSensitivity);
 
         adv.OnPrivacyPolicyButton();
-        Assert.Equal(new List<string> { "com.kuaiyouxi.gamepad.sdk.shell.assist.SDKAssist.showVideoAd" }, AndroidJavaObject.Calls);
+        Assert.Equal(PTSGlobals.PRIVACY_URL, Host.OpenedURL);
     }
 
     [Fact]

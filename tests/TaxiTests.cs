@@ -36,6 +36,13 @@ public class TaxiTests {
         Doors(Stand(cell), 0f, 0.1f);
     }
 
+    /// <summary>The taxi knocks the person out, and the player continues after the replay.</summary>
+    void Hit(NPCMovement npc) {
+        Host.Trigger(_level.Trigger, npc.HitTrigger, true);
+        _level.Run(2.1f);
+        Host.Tap(Levels.Manager.ReplayContinue);
+    }
+
     [Fact]
     public void CustomerIsPickedUpAndDroppedOffThroughToMissionCompletion() {
         Start(0);
@@ -85,9 +92,7 @@ public class TaxiTests {
     public void KnockedOutClientEndsTheMissionFailedWhenItHadToFinishWithoutDeaths() {
         Start(0);
         _level.Local.ActiveMission.ReachFinish = false;
-        Host.Trigger(_level.Trigger, _customer.HitTrigger, true);
-        _level.Run(2.1f);
-        Host.Tap(Levels.Manager.ReplayContinue);
+        Hit(_customer);
         Assert.False(_customer.gameObject.activeSelf);
         _level.Run(4.5f);
         Assert.Contains("You knocked out your client", _level.Seen);
@@ -95,11 +100,11 @@ public class TaxiTests {
     }
 
     [Fact]
-    public void KnockedOutClientLeavesTheOthersToServe() {
+    public void KnockedOutClientLeavesTheOthersToServeButABystanderChangesNothing() {
         Start(1);
-        Host.Trigger(_level.Trigger, _customer.HitTrigger, true);
-        _level.Run(2.1f);
-        Host.Tap(Levels.Manager.ReplayContinue);
+        Hit(Object.Instantiate(Stand(4).Passengers[0], Vector3.zero, Quaternion.identity).GetComponent<NPCMovement>());
+        Assert.True(_customer.gameObject.activeSelf);
+        Hit(_customer);
         _level.Run(4.5f);
         Assert.Equal("1 more passanger to serve", _level.Message);
     }

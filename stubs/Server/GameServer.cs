@@ -123,7 +123,7 @@ public class GameServer : IDisposable {
     }
 
     /// <summary>
-    /// Without an id a new profile is made. With one, a free name renames the profile (a password
+    /// Without an id a new profile is made first. Then a free name renames the profile (a password
     /// sent with it becomes its own); another profile's name brings that profile in when the
     /// password is its own and a device slot is free.
     /// </summary>
@@ -138,7 +138,7 @@ public class GameServer : IDisposable {
             };
             p.Name = "Driver" + p.Id;
             _profiles.Add(p);
-            return Answer(p, null);
+            id = p.Id.ToString();
         }
 
         Profile own = Find(id);

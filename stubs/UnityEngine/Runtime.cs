@@ -30,6 +30,11 @@ namespace UnityEngine {
             Host.QuitRequested = true;
         }
 
+        public static void OpenURL(string url) {
+            Debug.Log("[Host] open " + url);
+            Host.OpenedURL = url;
+        }
+
         public static AsyncOperation LoadLevelAsync(string name) {
             return SceneManagement.SceneManager.LoadSceneAsync(name);
         }
