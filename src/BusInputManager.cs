@@ -278,7 +278,7 @@ public class BusInputManager : PTSInputManager
         if (_doorsCallback != null)
         {
             // Receives the new state, true meaning opening.
-            _doorsCallback((object)!open);
+            _doorsCallback(!open);
         }
 
         ActivateDoorsAnimation(!open, d);
@@ -961,7 +961,6 @@ public class BusInputManager : PTSInputManager
 
         object[] o = arg as object[];
         IWDestination dest = o[0] as IWDestination;
-        IWManager.IWRouteData data = o[1] as IWManager.IWRouteData;
         IWPlayer iplr = IWPlayer.Instance;
         if (iplr != null && iplr.Cell != null)
         {
@@ -1080,7 +1079,6 @@ public class BusInputManager : PTSInputManager
     {
         object[] o = arg as object[];
         IWDestination dest = o[0] as IWDestination;
-        IWManager.IWRouteData data = o[1] as IWManager.IWRouteData;
         int current = (int)o[2];
         int lastlimit = (int)o[3];
 
@@ -1271,16 +1269,13 @@ public class BusInputManager : PTSInputManager
 
         if (angle > 2.0f)
         {
-            Vector3 fdir2;
             if (steerInput > 0)
             {
-                fdir2 = _transf.TransformDirection(Vector3.left) * _sideForce;
-                fdir += fdir2;
+                fdir += _transf.TransformDirection(Vector3.left) * _sideForce;
             }
             else
             {
-                fdir2 = _transf.TransformDirection(Vector3.right) * _sideForce;
-                fdir += fdir2;
+                fdir += _transf.TransformDirection(Vector3.right) * _sideForce;
             }
 
             // Turning radius from the chord relation r = v / (2 sin θ). For example, v = 10 and
@@ -1484,8 +1479,7 @@ public class BusInputManager : PTSInputManager
         {
             if (avg > 350 || UnityEngine.Random.Range(0, 2) == 1)
             {
-                var at = npc.RightHandIK;
-                var hj = at.GetComponent<HingeJoint>();
+                var hj = npc.RightHandIK.GetComponent<HingeJoint>();
                 hj.connectedBody = GameManager.FindChildTransform("LoArm_R", npc.transform).GetComponent<Rigidbody>();
 
                 f *= 0.75f;
@@ -1507,8 +1501,7 @@ public class BusInputManager : PTSInputManager
         {
             if (avg > 350 || UnityEngine.Random.Range(0, 2) == 1)
             {
-                var at = npc.LeftHandIK;
-                var hj = at.GetComponent<HingeJoint>();
+                var hj = npc.LeftHandIK.GetComponent<HingeJoint>();
                 hj.connectedBody = GameManager.FindChildTransform("LoArm_L", npc.transform).GetComponent<Rigidbody>();
 
                 f *= 0.75f;
@@ -2117,7 +2110,6 @@ public class BusInputManager : PTSInputManager
             PathFinderData tmp = c.Value;
             if (tmp.wp == end)
             {
-                TrafficWaypoint start = tmp.wp;
                 while (tmp != null)
                 {
                     _path.Add(tmp.wp);
@@ -2511,10 +2503,9 @@ public class BusInputManager : PTSInputManager
                 {
                     for (int i = 0; i < wp.Destinations.Length; i++)
                     {
-                        bool r = IsWaypointsConnected(wp.Destinations[i], wpEnd, depth - 1);
-                        if (r)
+                        if (IsWaypointsConnected(wp.Destinations[i], wpEnd, depth - 1))
                         {
-                            return r;
+                            return true;
                         }
                     }
                     return false;

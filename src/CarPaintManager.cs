@@ -140,7 +140,7 @@ public class CarPaintManager : MonoBehaviour
 		SSAssetData ad = args as SSAssetData;
 		// Ignores meshes whose request was dropped from _mad or arriving after the car was
 		// destroyed. The mesh goes on BodyMeshObject, or the child named like the asset.
-		if ((UnityEngine.Object)CarObject != null && _mad.ContainsKey(ad))
+		if (CarObject != null && _mad.ContainsKey(ad))
 		{
 			StreamingMeshData meshdata = _mad[ad];
 			Transform t = SSTools.FindChildTransform(string.IsNullOrEmpty(meshdata.BodyMeshObject) ? ad.name : meshdata.BodyMeshObject, CarObject.transform, true);

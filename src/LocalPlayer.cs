@@ -308,8 +308,7 @@ public class LocalPlayer {
         }
 
         if(load.ContainsKey("GameData")) {
-            object o = load["GameData"];
-            gdp.Data = o;
+            gdp.Data = load["GameData"];
         }
 
         AchievementManager.Instance.SetProgress("xp", XP);
