@@ -287,13 +287,13 @@ public class BusInputManager : PTSInputManager
         {
             // After the toggle, half of the leaving passengers still inside the bus are re-aimed
             // at the nearest door that is now open.
-            List<NPCMovementTarget> lst = new List<NPCMovementTarget>();
+            List<NPCMovementTarget> entryTargets = new List<NPCMovementTarget>();
             {
-                List<Transform> lst2 = new List<Transform>();
-                CalculateLeaveTargets(lst2, lst);
+                List<Transform> exitDoors = new List<Transform>();
+                CalculateLeaveTargets(exitDoors, entryTargets);
                 foreach (var npc in _leavingpassengers)
                 {
-                    NPCMovementTarget t = FindClosestLeaveTarget(npc, lst.ToArray(), lst2.ToArray());
+                    NPCMovementTarget t = FindClosestLeaveTarget(npc, entryTargets.ToArray(), exitDoors.ToArray());
 
                     if (t != null && t != npc.LastTarget && (UnityEngine.Random.Range(0, 2) == 1))
                     {
@@ -415,9 +415,9 @@ public class BusInputManager : PTSInputManager
 
             _inStation = true;
 
-            List<NPCMovementTarget> lst = new List<NPCMovementTarget>();
-            List<Transform> lst2 = new List<Transform>();
-            CalculateLeaveTargets(lst2, lst);
+            List<NPCMovementTarget> entryTargets = new List<NPCMovementTarget>();
+            List<Transform> exitDoors = new List<Transform>();
+            CalculateLeaveTargets(exitDoors, entryTargets);
 
             float distb = (_transf.position - BusStop.transform.position).magnitude;
             // Distance from 6 m, the ideal offset: |distb - 6|. Scoring is 3 points at exactly 6 m
@@ -439,7 +439,7 @@ public class BusInputManager : PTSInputManager
                 count = MaxConcurrentPassengers;
             }
 
-            foreach (NPCMovementTarget a in lst)
+            foreach (NPCMovementTarget a in entryTargets)
             {
                 a.Reset();
             }
@@ -466,7 +466,7 @@ public class BusInputManager : PTSInputManager
             {
                 // Boarders go to a random open door. This needs at least one open door, which the
                 // open check above ensures.
-                a.SetTarget(lst[UnityEngine.Random.Range(0, lst.Count)]);
+                a.SetTarget(entryTargets[UnityEngine.Random.Range(0, entryTargets.Count)]);
                 // The boarding layer and a disabled hit trigger keep walking boarders from
                 // registering as pedestrian hits.
                 a.gameObject.layer = 21;
@@ -499,7 +499,7 @@ public class BusInputManager : PTSInputManager
                 {
                     var npc = _leavingpassengers[i];
 
-                    npc.SetTarget(FindClosestLeaveTarget(npc, lst.ToArray(), lst2.ToArray()));
+                    npc.SetTarget(FindClosestLeaveTarget(npc, entryTargets.ToArray(), exitDoors.ToArray()));
                     npc.LeftHandIK = null;
                     npc.RightHandIK = null;
 
@@ -999,14 +999,14 @@ public class BusInputManager : PTSInputManager
     {
         object[] o = arg as object[];
         IWCell cell = o[0] as IWCell;
-        TrafficWaypoint tw = o[1] as TrafficWaypoint;
+        TrafficWaypoint wp = o[1] as TrafficWaypoint;
 
         if (cell.EnableDestinations)
         {
             foreach (IWDestination dest in cell.Destinations)
             {
                 
-                if (dest.Type == IWDestinationType.IWDestination1  && dest.Asset != null && IsWaypointsConnected(tw, dest.Waypoint, 2))
+                if (dest.Type == IWDestinationType.IWDestination1  && dest.Asset != null && IsWaypointsConnected(wp, dest.Waypoint, 2))
                 {
                     BusStopTriggerArea trigger = dest.Asset.GetComponentInChildren<BusStopTriggerArea>();
                     // Clearing this lets the same stop be served again on a later pass.
@@ -1042,7 +1042,7 @@ public class BusInputManager : PTSInputManager
 
         // adjacent cells
         {
-            var lst = _iw.GetAdjacentCells(cell, tw);
+            var lst = _iw.GetAdjacentCells(cell, wp);
             foreach (IWManager.IWPathData c in lst)
             {
                 if (c.cd.cell == null)
@@ -1577,12 +1577,12 @@ public class BusInputManager : PTSInputManager
             }
             _bgm.ReplayCameras[j].gameObject.SetActive(true);
 
-            var tk1 = _bgm.ReplayCameras[j];
-            tk1.onChange.Clear();
-            tk1.onChange.Add(new EventDelegate(OnReplayCameraChanged));
-            if (!tk1.value && j == 0)
+            var toggle = _bgm.ReplayCameras[j];
+            toggle.onChange.Clear();
+            toggle.onChange.Add(new EventDelegate(OnReplayCameraChanged));
+            if (!toggle.value && j == 0)
             {
-                tk1.value = true;
+                toggle.value = true;
             }
             
         }
@@ -1592,9 +1592,9 @@ public class BusInputManager : PTSInputManager
             _bgm.ReplayCameras[j].gameObject.SetActive(false);
         }
 
-        var tk = _bgm.ReplayContinue;
-        tk.onClick.Clear();
-        tk.onClick.Add(new EventDelegate(OnReplayContinue));
+        var continueButton = _bgm.ReplayContinue;
+        continueButton.onClick.Clear();
+        continueButton.onClick.Add(new EventDelegate(OnReplayContinue));
 
         if (IsFirstPersonCamera())
         {

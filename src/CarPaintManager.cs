@@ -62,13 +62,13 @@ public class CarPaintManager : MonoBehaviour
 			var obj = pd.RendererObject;
 			// RendererObject may be "parent:child"; a colon at index 0 is not a separator. A
 			// missing parent ends the whole method, skipping the texture load.
-			var dotidx = obj.IndexOf(':');
+			var colonidx = obj.IndexOf(':');
 			Transform parent = transform;
-			if (dotidx > 0)
+			if (colonidx > 0)
 			{
-				parent = SSTools.FindChildTransform(obj.Substring(0, dotidx), transform, true);
+				parent = SSTools.FindChildTransform(obj.Substring(0, colonidx), transform, true);
 				if (null == parent) return;
-				obj = obj.Substring(dotidx + 1);
+				obj = obj.Substring(colonidx + 1);
 			}
 			var t = SSTools.FindChildTransform(obj, parent, true);
 			if (null != t)
@@ -98,13 +98,13 @@ public class CarPaintManager : MonoBehaviour
 			{
 				var pd = pp.PaintData[xs.PaintDataIdx];
 				var obj = pd.RendererObject;
-				var dotidx = obj.IndexOf(':');
+				var colonidx = obj.IndexOf(':');
 				Transform parent = transform;
-				if (dotidx > 0)
+				if (colonidx > 0)
 				{
-					parent = SSTools.FindChildTransform(obj.Substring(0, dotidx), transform, true);
+					parent = SSTools.FindChildTransform(obj.Substring(0, colonidx), transform, true);
 					if (null == parent) return;
-					obj = obj.Substring(dotidx + 1);
+					obj = obj.Substring(colonidx + 1);
 				}
 				var t = SSTools.FindChildTransform(obj, parent, true);
 				if (null != t)

@@ -139,17 +139,17 @@ public class CarSelectionSheet : MenuSheet
     {
         if (_fadein)
         {
-            foreach (CarPaintManager cam in CarPaintManagers)
+            foreach (CarPaintManager camgr in CarPaintManagers)
             {
-                cam.ItemLight.intensity = Mathf.MoveTowards(cam.ItemLight.intensity, 0.5f, Time.deltaTime);
+                camgr.ItemLight.intensity = Mathf.MoveTowards(camgr.ItemLight.intensity, 0.5f, Time.deltaTime);
             }
         }
 
         if (_fadeout)
         {
-            foreach (CarPaintManager cam in CarPaintManagers)
+            foreach (CarPaintManager camgr in CarPaintManagers)
             {
-                cam.ItemLight.intensity = Mathf.MoveTowards(cam.ItemLight.intensity, 0f, Time.deltaTime);
+                camgr.ItemLight.intensity = Mathf.MoveTowards(camgr.ItemLight.intensity, 0f, Time.deltaTime);
             }
         }
     }
@@ -163,9 +163,9 @@ public class CarSelectionSheet : MenuSheet
             _manager.Notification.CancelActiveMessage(true);
         }
 
-        foreach (CarPaintManager cam in CarPaintManagers)
+        foreach (CarPaintManager camgr in CarPaintManagers)
         {
-            cam.ItemLight.intensity = 0f;
+            camgr.ItemLight.intensity = 0f;
         }
         MenuCarsRoot.SetActive(false);
         _fadeout = false;
@@ -227,9 +227,9 @@ public class CarSelectionSheet : MenuSheet
     {
         base.OnFadeInCompleted();
         _fadein = false;
-        foreach (CarPaintManager cam in CarPaintManagers)
+        foreach (CarPaintManager camgr in CarPaintManagers)
         {
-            cam.ItemLight.intensity = 0.85f;
+            camgr.ItemLight.intensity = 0.85f;
         }
     }
 
@@ -499,13 +499,13 @@ public class CarSelectionSheet : MenuSheet
     /// </summary>
     private void OnMove(UIPanel panel)
     {
-        Vector3[] conx = _panel.worldCorners;
-        Vector3 center = Vector3.Lerp(conx[0], conx[2], 0.5f);
-        float magnitude = 0f, distance = float.MaxValue;
+        Vector3[] corners = _panel.worldCorners;
+        Vector3 center = Vector3.Lerp(corners[0], corners[2], 0.5f);
+        float halfSpacing = 0f, distance = float.MaxValue;
         int closest = -1;
         // Half the spacing between the first two items, the distance at which the weight reaches
         // 0. Needs at least two vehicles.
-        magnitude = (_vehicles[1].position.x - _vehicles[0].position.x) / 2f;
+        halfSpacing = (_vehicles[1].position.x - _vehicles[0].position.x) / 2f;
         for (int i = 0; i < _vehicles.Count; i++)
         {
             Transform t = _vehicles[i];
@@ -522,7 +522,7 @@ public class CarSelectionSheet : MenuSheet
             distance = (center - _vehicles[closest].position).magnitude;
             // Weight 1 when centered, falling to 0 at half the spacing; e.g. with spacing 2 and
             // distance 0.5 the weight is 1 − 0.5/1 = 0.5.
-            OnUpdateScrollWeights(closest, 1f - distance / magnitude);
+            OnUpdateScrollWeights(closest, 1f - distance / halfSpacing);
            
             for (int i = 0; i < _vehicles.Count; i++)
             {

@@ -12,7 +12,7 @@ public class LevelLoader : MonoBehaviour
 	public GameObject FntCache;
 	public Light LoadingLight;
 
-	AsyncOperation _an;
+	AsyncOperation _loadOp;
 	LocalPlayer _local;
 	float _loadStart;
 
@@ -23,8 +23,8 @@ public class LevelLoader : MonoBehaviour
 		// On low quality, tall screens drop to 720 lines at the same aspect, e.g. 2400x1080
 		// becomes 1600x720.
 		if (_local.GameQuality == PTSQuality.eLow && Screen.height >= 1080) {
-			float fa = (float)Screen.width / (float)Screen.height;
-			Screen.SetResolution(Mathf.RoundToInt(720 * fa), 720, true);
+			float aspect = (float)Screen.width / (float)Screen.height;
+			Screen.SetResolution(Mathf.RoundToInt(720 * aspect), 720, true);
 		}
 		// The load waits half a second so this screen can draw; Update starts it once Time.time
 		// passes this mark, then zeroes the mark.
@@ -44,7 +44,7 @@ public class LevelLoader : MonoBehaviour
 		// Awake always leaves _loadStart above zero, so loading normally starts from Update.
 		if (_loadStart == 0)
 		{
-			_an = SceneManager.LoadSceneAsync(PTSGlobals.NextLevelName);
+			_loadOp = SceneManager.LoadSceneAsync(PTSGlobals.NextLevelName);
 			PTSGlobals.NextLevelName = null;
 		}
 		Application.backgroundLoadingPriority = ThreadPriority.Low;
@@ -55,16 +55,16 @@ public class LevelLoader : MonoBehaviour
 
 	void Update()
 	{
-		if (null != _an)
+		if (null != _loadOp)
 		{
-			ProgressLabel.text = "加载中... " + Mathf.RoundToInt(_an.progress * 100f).ToString() + "%" ;
-			if (LoadingLight) LoadingLight.intensity = _an.progress;
+			ProgressLabel.text = "加载中... " + Mathf.RoundToInt(_loadOp.progress * 100f).ToString() + "%" ;
+			if (LoadingLight) LoadingLight.intensity = _loadOp.progress;
 		}
 		else	ProgressLabel.text = "加载中... 0%";
 
 		if (_loadStart > 0 && _loadStart < Time.time)
 		{
-			_an = Application.LoadLevelAsync(PTSGlobals.NextLevelName);
+			_loadOp = Application.LoadLevelAsync(PTSGlobals.NextLevelName);
 			PTSGlobals.NextLevelName = null;
 			_loadStart = 0;
 		}

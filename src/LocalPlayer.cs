@@ -315,15 +315,15 @@ public class LocalPlayer {
 
         // Achievement progress is rebuilt from the loaded vehicle XP, so it matches the save.
         int count = 0;
-        int biCount = 0;
-        int triCount = 0;
+        int articulatedXP = 0;
+        int biarticulatedXP = 0;
         for(int i = 0; i < gdp.Vehicles.Length; i++) {  // init vehicle locks
             if(gdp.Vehicles[i].XP > 0) count++;
             if(gdp.Vehicles[i].ID == 13 || gdp.Vehicles[i].ID == 16 || gdp.Vehicles[i].ID == 30 || gdp.Vehicles[i].ID == 25) {
-                biCount+=gdp.Vehicles[i].XP;
+                articulatedXP+=gdp.Vehicles[i].XP;
             }
             if(gdp.Vehicles[i].ID == 42) {
-                triCount+=gdp.Vehicles[i].XP;
+                biarticulatedXP+=gdp.Vehicles[i].XP;
             }
 
             if(gdp.Vehicles[i].ID == 1 && gdp.Vehicles[i].XP > 0) AchievementManager.Instance.SetProgress("oldtaxi_xp", gdp.Vehicles[i].XP);
@@ -332,8 +332,8 @@ public class LocalPlayer {
         }
         // all_vehicles is granted only when every vehicle has some XP.
         if(count == gdp.Vehicles.Length) AchievementManager.Instance.SetProgress("all_vehicles", true);
-        if(biCount > 0) AchievementManager.Instance.SetProgress("articulated_xp", biCount);
-        if(triCount > 0) AchievementManager.Instance.SetProgress("biarticulated_xp", triCount);
+        if(articulatedXP > 0) AchievementManager.Instance.SetProgress("articulated_xp", articulatedXP);
+        if(biarticulatedXP > 0) AchievementManager.Instance.SetProgress("biarticulated_xp", biarticulatedXP);
 
         return true;
     }

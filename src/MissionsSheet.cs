@@ -49,12 +49,12 @@ public class MissionsSheet : MenuSheet
 			// is read again below; otherwise the list would still hold them.
 			DestroyImmediate(child.gameObject);
 		}
-		VehicleProperties plist = _data.GetVehicle(_local.VehicleID);
-		foreach(LevelProperties lp in plist.Levels)
+		VehicleProperties vehicle = _data.GetVehicle(_local.VehicleID);
+		foreach(LevelProperties lp in vehicle.Levels)
 			NGUITools.AddChild (grid.gameObject, LevelItemPrefab);
 		// The background vehicle is picked from the mode of the first mission of the first level:
 		// bus shows index 0, taxi index 1, anything else index 2.
-		GameMode bg =plist.Levels[0].LevelData.Missions[0].Mode;
+		GameMode bg =vehicle.Levels[0].LevelData.Missions[0].Mode;
 		BackGroundVehicles[ bg == GameMode.eBus ? 0 : bg == GameMode.eTaxi ? 1 : 2].SetActive(true);
 		grid.Reposition();
 		// Re-read after Reposition so _levels is in grid order and indexes line up with
@@ -235,32 +235,32 @@ public class MissionsSheet : MenuSheet
 		// being checked is handled.
 		if (!UIToggle.current.value)
 			return;		
-		MissionHelper tag = UIToggle.current.GetComponent<MissionHelper> ();		
-		_vehicle.Levels [tag.Level].ActiveMission = tag.MissionIdx;
-		if (_vehicle.ActiveLevel != tag.Level) {
+		MissionHelper mission = UIToggle.current.GetComponent<MissionHelper> ();		
+		_vehicle.Levels [mission.Level].ActiveMission = mission.MissionIdx;
+		if (_vehicle.ActiveLevel != mission.Level) {
 			// Choosing a mission on a level that isn't centred scrolls the carousel to that
 			// level's item.
-			CoC.CenterOn (tag.transform.parent);
+			CoC.CenterOn (mission.transform.parent);
 		}
-		_vehicle.ActiveLevel = tag.Level;
-		_local.ActiveMission = tag.Mission;
+		_vehicle.ActiveLevel = mission.Level;
+		_local.ActiveMission = mission.Mission;
 		// Reset so a previous success on this mission doesn't carry into the new run.
 		_local.ActiveMission.Success = false;
-		if (tag.Mission.Custom)
+		if (mission.Mission.Custom)
 			_manager.Notification.Add ("Build your own custom route!");
-		else if (tag.Mission.Mode == GameMode.eBus) {
-			if (tag.Mission.MaxStops == 1)
-				_manager.Notification.Add (tag.Mission.MaxStops.ToString () + " bus stop!");
+		else if (mission.Mission.Mode == GameMode.eBus) {
+			if (mission.Mission.MaxStops == 1)
+				_manager.Notification.Add (mission.Mission.MaxStops.ToString () + " bus stop!");
 			else
-				_manager.Notification.Add (tag.Mission.MaxStops.ToString () + " bus stops!");
-		} else if (tag.Mission.Mode == GameMode.eTaxi) {
-			if (tag.Mission.MaxStops == 1)
-				_manager.Notification.Add (tag.Mission.MaxStops.ToString () + " taxi customer!");
+				_manager.Notification.Add (mission.Mission.MaxStops.ToString () + " bus stops!");
+		} else if (mission.Mission.Mode == GameMode.eTaxi) {
+			if (mission.Mission.MaxStops == 1)
+				_manager.Notification.Add (mission.Mission.MaxStops.ToString () + " taxi customer!");
 			else
-				_manager.Notification.Add (tag.Mission.MaxStops.ToString () + " taxi customers!");
-		} else if (tag.Mission.Mode == GameMode.eRace) {
+				_manager.Notification.Add (mission.Mission.MaxStops.ToString () + " taxi customers!");
+		} else if (mission.Mission.Mode == GameMode.eRace) {
 			_manager.Notification.Add ("及时到达终点!");
-		} else if (tag.Mission.Mode == GameMode.eFreedrive) {
+		} else if (mission.Mission.Mode == GameMode.eFreedrive) {
 			_manager.Notification.Add (" Free-driving!");
 		}
 	}

@@ -62,12 +62,12 @@ public class Profile {
 
     // add new stats at the end, and return it to be able to add more data props
     public Stats AddStats() {
-        Dictionary<string, object> stats = new Dictionary<string, object>();
+        Dictionary<string, object> entry = new Dictionary<string, object>();
 
-        IList stat = this.Stats;
-        stat.Add(stats);
+        IList list = this.Stats;
+        list.Add(entry);
 
-        return new Stats(stats);
+        return new Stats(entry);
     }
 
     // remove stats (if not sent successfully yet)
@@ -79,9 +79,9 @@ public class Profile {
 
     // get next stats (if not sent successfully yet)
     public Stats GetNextStats() {  // always get last!
-        IList stat = this.Stats;
+        IList list = this.Stats;
 
-        if(stat.Count > 0) return new Stats(stat[stat.Count - 1] as IDictionary);
+        if(list.Count > 0) return new Stats(list[list.Count - 1] as IDictionary);
 
         return null;
     }

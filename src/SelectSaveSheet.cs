@@ -44,10 +44,10 @@ public class SelectSaveSheet : MenuSheet
 			_sending = true;
 			// Uses the server save's key to sign the local save being uploaded.
 			_local.ActiveProfile.SaveKey = _save["savekey"] as string;
-			string ss = _local.GetSaveForServer(_data);
+			string save = _local.GetSaveForServer(_data);
 			Dictionary<string,object> vars = new Dictionary<string,object>();
-			vars.Add("save",ss);
-			vars.Add("ss",LocalPlayer.GetSaveSerial(ss,_local.ActiveProfile.SaveKey,_api.Offset));
+			vars.Add("save",save);
+			vars.Add("ss",LocalPlayer.GetSaveSerial(save,_local.ActiveProfile.SaveKey,_api.Offset));
 			vars.Add("id",_local.ActiveProfile.ID);
 			_api.PostRequest("/ptsauth/putsave/", vars, OnSendSave);
 		}

@@ -294,7 +294,7 @@ public class TaxiInputManager : BusInputManager {
     /// <summary>
     /// Same body as the on finished callback set when closing the doors.
     /// </summary>
-    void anc() {
+    void RestoreMainCamera() {
         if(_activateMainCamera) {
             MainCamera.enabled = true;
         }
