@@ -186,8 +186,8 @@ public static class Levels {
         return p;
     }
 
-    static T Part<T>(Component bus, string name, float x, float z) where T : Component {
-        T part = Add<T>(bus, name);
+    static T Part<T>(Component parent, string name, float x, float z) where T : Component {
+        T part = Add<T>(parent, name);
         part.transform.localPosition = new Vector3(x, 0f, z);
         return part;
     }

@@ -7,7 +7,7 @@ public class LevelProperties : MonoBehaviour {
     public int ActiveMission = 0;  // current active mission for current profile
     public int MaxMission = -1;
     public bool Locked = false;
-    public int DayTime = 0;  // 0 = day, 1 = night
+    public int DayTime = 0;  // 0 = automatic, 1 = day, 2 = night
     public bool DayNight = true;  // if false, the level is day-only, night option is ignored for this level
     public int UnlockMission = 11;  // how many mission to complete before unlocking this level (11 - to complete level)
     public LevelData LevelData;

@@ -6,25 +6,25 @@ using System;
 public class IronSource {
     public static IronSource Agent { get; internal set; } = new IronSource();
 
-    bool _available;
+    bool _videoAvailable;
     int _rewardAmount;
-    bool _wall;
+    bool _wallAvailable;
 
     public void setUserId(string userId) { }
 
     public void onApplicationPause(bool paused) { }
 
     public bool isRewardedVideoAvailable() {
-        return _available;
+        return _videoAvailable;
     }
 
     public void showRewardedVideo() {
-        if (_available) IronSourceEvents.Rewarded(new IronSourcePlacement(_rewardAmount));
+        if (_videoAvailable) IronSourceEvents.Rewarded(new IronSourcePlacement(_rewardAmount));
         else IronSourceEvents.ShowFailed(new IronSourceError());
     }
 
     public bool isOfferwallAvailable() {
-        return _wall;
+        return _wallAvailable;
     }
 
     public void showOfferwall() {
@@ -33,13 +33,13 @@ public class IronSource {
 
     /// <summary>The host's part: whether the ad network has an offer wall.</summary>
     public void SetOfferwall(bool available) {
-        _wall = available;
+        _wallAvailable = available;
         IronSourceEvents.OfferwallAvailable(available);
     }
 
     /// <summary>The host's part: whether the ad network has a video, and what watching it earns.</summary>
     public void SetRewardedVideo(bool available, int rewardAmount) {
-        _available = available;
+        _videoAvailable = available;
         _rewardAmount = rewardAmount;
         IronSourceEvents.AvailabilityChanged(available);
     }
